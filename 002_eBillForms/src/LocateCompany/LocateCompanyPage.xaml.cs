@@ -1,0 +1,30 @@
+using eBill.Forms.BasePages;
+using eBill.Forms.Core;
+using eBill.ViewModels.LocateCompany;
+using IS.Redux.Navigation;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.CommunityToolkit.UI.Views.Options;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace eBill.Forms.LocateCompany
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LocateCompanyPage : BasePage
+    {
+        public LocateCompanyPage()
+        {
+            InitializeComponent();
+
+            // Pages pushed from here show a back button with no text.
+            NavigationPage.SetBackButtonTitle(this, string.Empty);
+        }
+
+        void CompanySelected(object sender, SelectionChangedEventArgs e)
+        {
+            // Clearing the selection lets the same company be tapped again, and raises another
+            // selection change whose parameter is null.
+            CompanyCollectionView.SelectedItem = null;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using eBill.Forms.BasePages;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace eBill.Forms.Payments
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ManagePaymentMethodsPage : BasePage
+    {
+        public ManagePaymentMethodsPage()
+        {
+            // Builds the layout from XAML; named controls are null before this.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace eBill.Models
+{
+    /// <summary>
+    /// Implicit values 0 to 3. Inserting a member renumbers the ones after it.
+    /// </summary>
+    public enum ListingTypes
+    {
+        Residential,
+        Business,
+        Government,
+        Unspecified
+    }
+}

@@ -1,0 +1,34 @@
+using eBill.ViewModels.ReduxStates;
+using IS.Redux.Navigation.Navigation.Msgs;
+using RaltaTix.Redux;
+using static RaltaTix.Functional.Prelude;
+
+namespace eBill.ViewModels.MyRouter.IPRestrictions
+{
+
+    /// <summary>
+    /// Opens the add screen for an access restriction without changing any other state.
+    /// </summary>
+    public static class ShowAddIPRestriction
+    {
+
+        public class Msg : IMsg
+        {
+
+        }
+
+        public class Handler : IMsgHandler<Msg, AppState>
+        {
+            public AppState Handle(AppState current, Msg msg)
+            {
+                // Replaces NavMsgs with a single push onto the app root.
+                return current.With(p => p.NavMsgs,
+                    List(
+                        new PushMsg(current.AppConfigurationState.AppRoot, typeof(AddIPAccessRestrictionViewModel)))
+                );
+            }
+        }
+
+    }
+
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace eBill.ViewModels.Utilities
+{
+    /// <summary>
+    /// Holds the app's name, identifier and the two store addresses; values are set from outside
+    /// through the setters.
+    /// </summary>
+    public class ApplicationConfig : IApplicationConfig
+    {
+        public string AppName { get; set; }
+        public Guid ID { get; set; }
+        public string AndroidStoreAddress { get; set; }
+        public string AppleStoreAddress { get; set; }
+    }
+}

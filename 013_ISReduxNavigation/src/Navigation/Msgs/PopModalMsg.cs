@@ -1,0 +1,12 @@
+namespace IS.Redux.Navigation.Navigation.Msgs
+{
+    /// <summary>
+    /// Carries no data; it targets the top modal only.
+    /// </summary>
+    public class PopModalMsg : INavMsg
+    {
+        public PopModalMsg()
+        {
+        }
+    }
+}
