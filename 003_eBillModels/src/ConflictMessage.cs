@@ -19,14 +19,3 @@ public class ConflictMessage
     /// </summary>
     public string Message { get; set; }
 }
-
-/// <summary>
-/// Reasons a request conflicted with current state.
-/// </summary>
-public enum ConflictCodes
-{
-    /// <summary>
-    /// Most likely caused by another user changing the password for a web user.
-    /// </summary>
-    WebLoginPasswordConflict
-}

@@ -9,6 +9,10 @@ namespace eBill.Models
         /// <summary>
         /// Implicitly 4, following the explicit 3.
         /// </summary>
-        InactiveAccount
+        InactiveAccount,
+        WebLoginPasswordConflict,
+        DuplicateSessionDetected,
+        None = -1,
+        SecurityQuestionRequired = SecurityQuestionChangeRequired
     }
 }

@@ -29,6 +29,23 @@ namespace eBill.Models
         Deposits = 19,
         TroubleTicket = 20,
         MyRouter = 21,
-        Notices = 22
+        Notices = 22,
+
+        // The names the view models use for the same pages.
+        FinishRegisterAccount = Registration,
+        DirectorySearch = Directory,
+        Dashboard = Overview,
+        UsageSummary = Usage,
+        Bills_TopOfList = Invoices,
+        BillPay = OneTimePayment,
+        AutomaticPayments = AutoPay,
+        ManageContactInfo = ContactInformation,
+        PasswordReset = ChangePassword,
+        EmailPage = ChangeUsernamePrimaryEmail,
+        EmailSave = CorrespondingEmails,
+        Security = SecurityQuestion,
+        PaymentManagement = ManagePaymentOptions,
+        SubmitTroubleTicket = TroubleTicket,
+        NoticeList = Notices
     }
 }

@@ -8,6 +8,10 @@ namespace eBill.Models
         Residential,
         Business,
         Government,
-        Unspecified
+        Unspecified,
+
+        // The names the directory search uses for the same values.
+        People = Residential,
+        All = Unspecified
     }
 }

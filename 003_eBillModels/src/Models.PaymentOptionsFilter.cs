@@ -7,6 +7,7 @@ namespace eBill.Models
     {
         Payment,
         Recurring,
-        Manage
+        Manage,
+        BillPay = Payment
     }
 }

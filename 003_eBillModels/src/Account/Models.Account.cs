@@ -39,6 +39,11 @@ namespace eBill.Models.Account
     {
         PaperOnly = 0,
         WebOnly = 1,
-        Both = 2
+        Both = 2,
+
+        // The names the view models use for the same values.
+        SendInvoice = PaperOnly,
+        Paperless = WebOnly,
+        PaperAndWeb = Both
     }
 }

@@ -23,6 +23,7 @@ namespace eBill.Models.Registration
         FailedIncorrectCode,
         FailedPasswordMinimumRequirementsNotMet,
         FailedExternalLoginAlreadyExists,
-        FailedCodeExpired
+        FailedCodeExpired,
+        Success = Succeeded
     }
 }

@@ -22,6 +22,7 @@ namespace eBill.Models.Registration
         NoCodeExists,
         SelfEnrollmentNotAllowed,
         InactiveAccount,
-        CodeExpired
+        CodeExpired,
+        SUCCESS = Success
     }
 }

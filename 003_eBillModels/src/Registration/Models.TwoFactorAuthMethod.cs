@@ -8,5 +8,7 @@ namespace eBill.Models.Registration
         None,
         Sms,
         Call,
+        SMS = Sms,
+        PHONE_CALL = Call
     }
 }
