@@ -37,7 +37,7 @@ namespace IS.Licensing
             };
             // Resolves the page's BindingContext.ShowLicenseCommand so every row shares one
             // command held by the page's view model.
-            licenseTypeButton.SetBinding(Button.CommandProperty, "BindingContext.ShowLicenseCommand", source: parent);
+            licenseTypeButton.SetBinding(Button.CommandProperty, new Binding("BindingContext.ShowLicenseCommand", source: parent));
             // "." passes the row's whole bound item, the library, as the command parameter.
             licenseTypeButton.SetBinding(Button.CommandParameterProperty, ".");
             Grid.SetColumn(licenseTypeButton, 1);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace IS.Licensing
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LicensingPage : ContentPage
     {
         #region Public Properties

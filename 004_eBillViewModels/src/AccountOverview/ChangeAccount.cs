@@ -54,8 +54,8 @@ namespace eBill.ViewModels.AccountOverview
       public IObservable<IMsg> Handle(IObservable<IMsg> msgs, IObservable<AppState> states) => msgs
         .OfType<Msg>()
         .Select(msg => TryRx.TryWithRetry(msg)
-          .MapT(response => new Succeeded.Msg(response.AuthKey))
-          .IfErrorT(ex => new Failed.Msg(ex))
+          .MapT(response => new Succeeded.Msg(response.AuthKey) as IMsg)
+          .IfErrorT(ex => new Failed.Msg(ex) as IMsg)
         )
         .Switch();
     }

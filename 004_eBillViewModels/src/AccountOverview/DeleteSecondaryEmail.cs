@@ -48,8 +48,8 @@ namespace eBill.ViewModels.AccountOverview
       public IObservable<IMsg> Handle(IObservable<IMsg> msgs, IObservable<AppState> states) => msgs
         .OfType<Msg>()
         .SelectMany(msg => TryRx.TryWithRetry(msg)
-          .MapT(_ => new Succeeded.Msg())
-          .IfErrorT(e => new Failed.Msg(e))
+          .MapT(_ => new Succeeded.Msg() as IMsg)
+          .IfErrorT(e => new Failed.Msg(e) as IMsg)
         );
     }
 

@@ -11,6 +11,7 @@ using Flurl;
 using Flurl.Http;
 using eBill.ViewModels.Utilities;
 using IS.Redux.Navigation.Navigation;
+using Msgs = IS.Redux.Navigation.Navigation.Msgs;
 using eBill.ViewModels.Extensions;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.AccountOverview;

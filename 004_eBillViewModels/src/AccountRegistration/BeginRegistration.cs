@@ -13,6 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using static RaltaTix.Functional.Prelude;
 using IS.Redux.Navigation.Navigation;
+using Msgs = IS.Redux.Navigation.Navigation.Msgs;
 
 namespace eBill.ViewModels.AccountRegistration
 {

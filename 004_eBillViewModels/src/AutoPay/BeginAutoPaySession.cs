@@ -139,7 +139,7 @@ namespace eBill.ViewModels.AutoPay
                         .With(i => i.PaymentAuthorizationState.AccountNumber, msg.Response.AccountNumber)
                         .With(i => i.PaymentAuthorizationState.PaymentCompany, msg.Response.PaymentCompany)
                         .With(i => i.PaymentAuthorizationState.PaymentDate, (System.DateTime?)null)
-                        .With(i => i.PaymentAuthorizationState.AutoRenewItems, Lst<Account.AutoRenewItem>.Empty)
+                        .With(i => i.PaymentAuthorizationState.AutoRenewItems, Lst<Models.Account.AutoRenewItem>.Empty)
                         .With(i => i.PaymentAuthorizationState.PaymentSessionID, msg.Response.PaymentSessionID)
                         .With(i => i.PaymentAuthorizationState.PaymentType, msg.Response.PaymentType)
                         .With(i => i.PaymentAuthorizationState.TermsAndConditions, msg.Response.TermsAndConditionsHTMLText)

@@ -13,6 +13,7 @@ using IS.Redux.Navigation;
 using System.Reactive.Disposables;
 using eBill.Models;
 using eBill.ViewModels.Utilities;
+using Reactive.Bindings.Extensions;
 
 namespace eBill.ViewModels.AutoPay
 {
@@ -38,7 +39,7 @@ namespace eBill.ViewModels.AutoPay
             IDisplayMessages alerter,
             RaltaTix.Redux.IStore<AppState> store) : base(
                 store: store,
-                customMessageLocations: CustomMessageLocation.AutomaticPayments)
+                pageID: CustomMessageLocation.AutomaticPayments)
         {
             // Alerts from the auto pay state come first, and the custom messages for the automatic
             // payments location are appended after them. The list is rebuilt whenever either

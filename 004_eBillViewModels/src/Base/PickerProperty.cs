@@ -11,14 +11,14 @@ using System.Reactive.Linq;
 namespace eBill.ViewModels.Base {
     public static class PickerProperty {
         public static PickerProperty<T> From<T>(
-            IObservable<Lst<T>> source) {
+            this IObservable<Lst<T>> source) {
             return new PickerProperty<T>(
                 source: source,
                 isVisible: Observable.Return(true));
         }
 
         public static PickerProperty<T> From<T>(
-            IObservable<Lst<T>> source,
+            this IObservable<Lst<T>> source,
             IObservable<bool> isVisible) {
             return new PickerProperty<T>(
                 source: source,

@@ -1,10 +1,10 @@
 using eBill.Models;
-using RaltaTix.ApplicationBases.ViewModel;
 using eBill.ViewModels.Extensions;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
 using Flurl.Http;
 using IS.Redux.Navigation;
+using Navigation = IS.Redux.Navigation.Navigation;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
 using MediatR;

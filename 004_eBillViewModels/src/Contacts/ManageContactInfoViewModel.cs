@@ -7,16 +7,11 @@ using RaltaTix.Functional;
 using IS.Redux.Navigation;
 using RaltaTix.Redux.Reactive.Observable;
 using eBill.ViewModels.Base;
-using eBill.ViewModels.Accounts.AccountSettingsVM;
 using eBill.ViewModels.ReduxStates;
-using eBill.ViewModels.Authentication.AccountDetailsVM;
-using eBill.ViewModels.Components.Menu.AccountMenu.UpdateAccountDetails;
 using eBill.ViewModels.Utilities;
-using IS.Essentials.Interfaces.Session;
 using eBill.Models;
 using IS.AppBases.VM;
-using IS.AppBases.VM.Common;
-using eBill.Models.AccountContactSettings;
+using static eBill.Models.AccountContactSettings;
 using eBill.Models.Account;
 
 namespace eBill.ViewModels.Contacts

@@ -3,8 +3,8 @@ using eBill.ViewModels.Extensions;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
 using Flurl.Http;
-using IS.Essentials.Interfaces;
 using IS.Redux.Navigation;
+using Navigation = IS.Redux.Navigation.Navigation;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
 using MediatR;
@@ -23,7 +23,7 @@ namespace eBill.ViewModels.Contacts
 	/// </summary>
 	public static class SaveContact
 	{
-		public class UpdateContactMsg : IMsg, IRequest<Unit>
+		public class UpdateContactMsg : IMsg, IRequest
 		{
 			public UpdateContactMsg(ExistingContactUpdateRequest request)
 			{
@@ -33,7 +33,7 @@ namespace eBill.ViewModels.Contacts
 			public ExistingContactUpdateRequest Request { get; }
 		}
 
-		public class CreateContactMsg : IMsg, IRequest<Unit>
+		public class CreateContactMsg : IMsg, IRequest
 		{
 			public CreateContactMsg(NewContactUpdateRequest request)
 			{
@@ -111,9 +111,9 @@ namespace eBill.ViewModels.Contacts
 							// null request.
 							return
 								TryRx.TryWithRetry(
-									(IRequest<Unit>)(request as ExistingContactUpdateRequest is ExistingContactUpdateRequest updateRequest ? new UpdateContactMsg(updateRequest.With(i => i.DeliveryAddress, address)) :
-									(IRequest<Unit>)(request as NewContactUpdateRequest is NewContactUpdateRequest newRequest ? new CreateContactMsg(newRequest.With(i => i.DeliveryAddress, address)) :
-									(IRequest<Unit>)null
+									(IRequest)(request as ExistingContactUpdateRequest is ExistingContactUpdateRequest updateRequest ? new UpdateContactMsg(updateRequest.With(i => i.DeliveryAddress, address)) :
+									(IRequest)(request as NewContactUpdateRequest is NewContactUpdateRequest newRequest ? new CreateContactMsg(newRequest.With(i => i.DeliveryAddress, address)) :
+									(IRequest)null
 									)))
 									.MapT<Unit, IMsg>(unit => new Succeeded.Msg())
 									.IfErrorT(ex => new Failed.Msg(ex));

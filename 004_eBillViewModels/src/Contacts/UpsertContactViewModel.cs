@@ -1,6 +1,6 @@
 using eBill.Models;
 using eBill.Models.Account;
-using eBill.Models.AccountContactSettings;
+using static eBill.Models.AccountContactSettings;
 using eBill.ViewModels.Extensions;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
@@ -523,7 +523,7 @@ namespace eBill.ViewModels.Contacts
 
             // The address is always sent. The validators require street, city, state and zip
             // before save is enabled.
-            request.DeliveryAddress = new ContactAddress
+            request.DeliveryAddress = new eBill.Models.ContactAddress
             {
                 AddressLine1 = AddressPrimary.Value,
                 AddressLine2 = AddressSecondary.Value,

@@ -7,7 +7,6 @@ using eBill.Models;
 using eBill.Models.Account;
 using eBill.ViewModels.Alerts;
 using eBill.ViewModels.AccountOverview;
-using eBill.ViewModels.AppSettings;
 using eBill.ViewModels.AutoPay;
 using eBill.ViewModels.Base;
 using eBill.ViewModels.Initialization;
@@ -123,7 +122,7 @@ namespace eBill.ViewModels.Dashboard
 
             // Disabled while account data is loading, so repeated taps cannot queue overlapping
             // loads; cached data is used rather than a service refresh.
-            LoadAccountDataCommand = this.CreateCommand(() => new RetrieveAccountInfo.Msg(refreshFromService: false),
+            LoadAccountDataCommand = this.CreateCommand(() => new RetrieveAccountInfo.Msg(shouldNavigate: false),
                 canExecuteSource: Store.Project(i => i.UserInfoState.AccountDataLoadState).Select(b => b != LoadState.Loading));
 
             SignOutCommand = this.CreateCommand(() => new Logout.Msg());
@@ -146,7 +145,7 @@ namespace eBill.ViewModels.Dashboard
             ViewInvoicePreferencesCommand = this.CreateCommand(() =>
             {
                 Store.Dispatch(new SetDetail.Msg(typeof(InvoicePreferencesViewModel)));
-                Store.Dispatch(new RetrieveAccountInfo.Msg(refreshFromService: false));
+                Store.Dispatch(new RetrieveAccountInfo.Msg(shouldNavigate: false));
             });
 
             // Enabled only while some notice is unread, so reading every notice disables this

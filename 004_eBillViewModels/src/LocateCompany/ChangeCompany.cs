@@ -2,6 +2,7 @@ namespace eBill.ViewModels.LocateCompany
 {
     using ReduxStates;
     using RaltaTix.Redux;
+    using RaltaTix.Functional;
     using Models;
     using System;
     using System.Reactive.Linq;

@@ -176,7 +176,7 @@ namespace eBill.ViewModels.LocateCompany
                 .WithLatestFrom(states.Select(i => i.CompanyInfoState.CompanyUrl), (msg, url) =>
                     TryRx
                         .TryWithRetry<SiteSettingsResponse>(msg)
-                        .MapT<IMsg>(response => new Succeeded.Msg(response))
+                        .MapT<SiteSettingsResponse, IMsg>(response => new Succeeded.Msg(response))
                         .IfErrorT(ex => new Failed.Msg(ex))
                 )
                 .Switch();

@@ -1,7 +1,6 @@
-using eBill.Models.StyleGuide;
+using static eBill.Models.StyleGuide;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
-using PC = eBill.Models.PaymentCenter;
 
 namespace eBill.ViewModels.LocateCompany
 {

@@ -4,7 +4,6 @@ namespace eBill.ViewModels.Logging
     using RaltaTix.Redux;
     using MediatR;
     using static Logging.LoggingExtensionMethods;
-    using ILogger = Logging.ILogger;
     using System;
     using System.Diagnostics.CodeAnalysis;
 

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
+using eBill.ViewModels.Extensions;
 using eBill.ViewModels.AccountOverview;
 using IS.Essentials;
 using static eBill.ViewModels.Login.AttemptLogin.Failed;
@@ -102,7 +103,7 @@ namespace eBill.ViewModels.Login
                 public IObservable<IMsg> Handle(IObservable<IMsg> msgs, IObservable<AppState> states) =>
                     msgs.OfType<Msg>()
                         .Select(msg => Prelude.List<IMsg>(new SaveLoginInfo.Msg(msg.Token),
-                                                  new RetrieveAccountInfo.Msg(showBalance: false),
+                                                  new RetrieveAccountInfo.Msg(shouldNavigate: false),
                                                   new Initialization.ShowMainApp.Msg()))
                         .SelectMany(i=>i);
             }

@@ -69,9 +69,9 @@ namespace eBill.ViewModels.Login
                 // so the user can pick a company.
                 if(AppConfig.ID == Guid.Empty)
                 {
-                    navigations = navigations.Add(new InsertBeforeMsg(targetRootType: typeof(LoginViewModel),
-                                                                      beforeRootType: typeof(LoginViewModel),
-                                                                      insertRootType: typeof(LocateCompanyViewModel)));
+                    navigations = navigations.Add(new InsertBeforeMsg(root: typeof(LoginViewModel),
+                                                                      before: typeof(LoginViewModel),
+                                                                      viewModel: typeof(LocateCompanyViewModel)));
                 }
 
 

@@ -27,7 +27,7 @@ namespace eBill.ViewModels.MyRouter
         {
             public long DeviceId { get; }
             public Lst<WirelessNetwork> Networks { get; }
-            public LANSettings LANSettings { get; }
+            public Models.LANSettings LANSettings { get; }
             public Lst<PortMapping> PortForwards { get; }
             public Lst<DHCPReservation> Reservations { get; }
             public Lst<IPAccessRestriction> AccessRestrictions { get; }
@@ -40,7 +40,7 @@ namespace eBill.ViewModels.MyRouter
                 long deviceId, 
                 Lst<IPAccessRestriction> accessRestrictions = new Lst<IPAccessRestriction>(),
                 Lst<WirelessNetwork> networks = new Lst<WirelessNetwork>(),
-                LANSettings lanSettings = null, 
+                Models.LANSettings lanSettings = null, 
                 Lst<PortMapping> portForwards = new Lst<PortMapping>(),
                 Lst<DHCPReservation> reservations = new Lst<DHCPReservation>())
             {

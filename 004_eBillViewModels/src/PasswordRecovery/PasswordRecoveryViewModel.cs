@@ -9,7 +9,6 @@ using eBill.Models;
 using eBill.Models.PasswordRecovery;
 using eBill.ViewModels.Base;
 using eBill.ViewModels.Extensions;
-using eBill.ViewModels.Navigation;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
 using RaltaTix.Functional;

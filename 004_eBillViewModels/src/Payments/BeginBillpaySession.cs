@@ -115,7 +115,7 @@ namespace eBill.ViewModels.Payments
                     {
                         var creditCard = current.PaymentState.PaymentMethods.CreditCards.First(c => c.CreditCardID == msg.CreditCardId);
                         current = current
-                            .With(i => i.PaymentAuthorizationState.CardExpirationDate, creditCard.ExpireDate)
+                            .With(i => i.PaymentAuthorizationState.CardExpirationDate, (DateTime?)creditCard.ExpireDate)
                             .With(i => i.PaymentAuthorizationState.CardZipCode, creditCard.ZipCode)
                             .With(i => i.PaymentAuthorizationState.FinancialInstitution, creditCard.CardType.ToString())
                             .With(i => i.PaymentAuthorizationState.BankRoutingNumber, string.Empty);
@@ -134,7 +134,7 @@ namespace eBill.ViewModels.Payments
                         .With(i => i.PaymentAuthorizationState.WebUsername, msg.Response.WebUsername)
                         .With(i => i.PaymentAuthorizationState.AccountNumber, msg.Response.AccountNumber)
                         .With(i => i.PaymentAuthorizationState.PaymentCompany, msg.Response.PaymentCompany)
-                        .With(i => i.PaymentAuthorizationState.PaymentDate, msg.Response.PaymentDate)
+                        .With(i => i.PaymentAuthorizationState.PaymentDate, (DateTime?)msg.Response.PaymentDate)
                         .With(i => i.PaymentAuthorizationState.PaymentSessionID, msg.Response.PaymentSessionID)
                         .With(i => i.PaymentAuthorizationState.PaymentType, msg.Response.PaymentType)
                         .With(i => i.PaymentAuthorizationState.TermsAndConditions, msg.Response.TermsAndConditionsHTMLText)

@@ -209,7 +209,7 @@ namespace eBill.ViewModels.Payments
                         .OfType<Failed.Msg>()
                         .Select(msg => new RequestErrored.Msg(
                             exception: msg.Exception,
-                            message: "Failed to retrieve current payment methods.",
+                            fallbackErrorMessage: "Failed to retrieve current payment methods.",
                             title: "Request Failed"));
                 }
             }

@@ -196,7 +196,7 @@ namespace eBill.ViewModels.Payments
                         .OfType<Failed.Msg>()
                         .Select(msg => Observable.Return(new RequestErrored.Msg(
                             exception: msg.Exception,
-                            message: "Failed to load payment data.",
+                            fallbackErrorMessage: "Failed to load payment data.",
                             title: "Request Failed")))
                         .Switch();
                 }

@@ -31,7 +31,7 @@ namespace eBill.ViewModels.Payments
             ID = bankAccount.BankAccountID;
             // Type holds the account type rather than a card type, and RequestHandler uses
             // IsBankEnum on it to choose the bank or card route.
-            Type = bankAccount.AccountType;
+            Type = (PaymentType)bankAccount.AccountType;
             Institution = bankAccount.BankName;
             IsForAutoPay = bankAccount.EnrolledInAutoPay;
         }
@@ -47,7 +47,7 @@ namespace eBill.ViewModels.Payments
             // Only cards carry an expiration date and CanUpdate; bank wrappers leave them null and
             // false.
             ExpirationDate = creditCard.ExpireDate;
-            Type = creditCard.CardType;
+            Type = (PaymentType)creditCard.CardType;
             Institution = creditCard.CardType.ToReadableString();
             IsForAutoPay = creditCard.EnrolledInAutoPay;
             CanUpdate = true;

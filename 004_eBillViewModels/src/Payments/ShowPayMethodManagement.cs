@@ -1,4 +1,3 @@
-using eBill.ViewModels.Dashoard;
 using eBill.ViewModels.ReduxStates;
 using IS.Redux.Navigation;
 using IS.Redux.Navigation.Navigation;

@@ -196,9 +196,9 @@ namespace eBill.ViewModels.Payments
 					// The session ID is read when the command runs, so the payment is tied to the
 					// session currently held in the store.
 					Store.Dispatch(new SubmitPayment.Msg(
-						sessionID: SessionID.Value,
-						submit: true,
-					    signature: bytes,
+						paymentSessionID: SessionID.Value,
+						acceptTerms: true,
+					    reviewSnapshotBase64EncodedData: bytes,
 					    ".png"));
 				},
 					TermsAndConditionsAccepted.CombineLatest(SubmittingPayment, (accepted, submitting) => !submitting & accepted))

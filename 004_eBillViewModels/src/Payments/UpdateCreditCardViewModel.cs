@@ -1,7 +1,6 @@
 using eBill.Models;
 using eBill.ViewModels.Base;
 using eBill.ViewModels.Extensions;
-using eBill.ViewModels.Navigation.Activities;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
 using RaltaTix.Functional;

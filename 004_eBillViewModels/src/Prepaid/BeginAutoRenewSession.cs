@@ -2,6 +2,7 @@ using Flurl.Http;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
 using IS.Redux.Navigation;
+using Navigation = IS.Redux.Navigation.Navigation;
 using eBill.Models;
 using eBill.ViewModels.Extensions;
 using eBill.ViewModels.ReduxStates;
@@ -62,8 +63,8 @@ namespace eBill.ViewModels.Prepaid
 				return msgs
 					.OfType<Msg>()
 					.SelectMany(msg => TryRx.TryWithRetry<BeginAutoRenewResponse>(msg)
-						.MapT(response => new Succeeded.Msg(response, msg.BankAccountId, msg.CreditCardId))
-						.IfErrorT(ex => new Failed.Msg(ex)));
+						.MapT(response => new Succeeded.Msg(response, msg.BankAccountId, msg.CreditCardId) as IMsg)
+						.IfErrorT(ex => new Failed.Msg(ex) as IMsg));
 			}
 		}
 

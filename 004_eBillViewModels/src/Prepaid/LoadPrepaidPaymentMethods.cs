@@ -64,8 +64,8 @@ namespace eBill.ViewModels.Prepaid
 					.Select(
 						  msg => TryRx
 						  .TryWithRetry<PaymentMethodsResponse>(msg)
-						  .MapT(response => new LoadPrepaidPaymentMethods.Succeeded.Msg(response))
-						  .IfErrorT(ex => new LoadPrepaidPaymentMethods.Failed.Msg(ex))
+						  .MapT(response => new LoadPrepaidPaymentMethods.Succeeded.Msg(response) as IMsg)
+						  .IfErrorT(ex => new LoadPrepaidPaymentMethods.Failed.Msg(ex) as IMsg)
 						  )
 					.Switch();
 			}

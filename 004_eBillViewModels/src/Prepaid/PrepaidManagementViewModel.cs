@@ -51,11 +51,10 @@ namespace eBill.ViewModels.Prepaid
                         // Banks and cards are merged and sorted by name alone, so a bank and a
                         // card can interleave in the list.
                         return list.OrderBy(w => w.Name).Freeze();
-                    }))()),
-                    wrappers => wrappers.FirstOrDefault(i => i.IsForAutoPay),
+                    }))()))
+                .WithInitialSelection(wrappers => wrappers.FirstOrDefault(i => i.IsForAutoPay),
                     true)
-                .WithInitialSelection((wrapper, other) => wrapper.ID == other.ID)
-                .AssureItemInSource()
+                .AssureItemInSource((wrapper, other) => wrapper.ID == other.ID)
                 .SetValidateNotifyError((item, source) =>
                 {
                     // The order matters: an empty source is reported before a missing selection,

@@ -1,5 +1,5 @@
 using eBill.Models.Account;
-using eBill.Models.AccountContactSettings;
+using static eBill.Models.AccountContactSettings;
 using RaltaTix.Functional;
 
 namespace eBill.ViewModels.ReduxStates

@@ -1,5 +1,5 @@
 using eBill.Models;
-using eBill.Models.MyRouterSettings;
+using static eBill.Models.MyRouterSettings;
 using eBill.ViewModels.Base;
 using RaltaTix.Functional;
 

@@ -16,7 +16,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using RaltaTix.Functional;
 using static RaltaTix.Functional.Prelude;
-using static IS.Redux.Navigation.Navigation;
+using IS.Redux.Navigation.Navigation;
+using Msgs = IS.Redux.Navigation.Navigation.Msgs;
 
 namespace eBill.ViewModels.Security
 {

@@ -9,7 +9,8 @@ using System;
 using System.Linq;
 using System.Reactive.Linq;
 using static RaltaTix.Functional.Prelude;
-using static IS.Redux.Navigation.Navigation;
+using IS.Redux.Navigation.Navigation;
+using Msgs = IS.Redux.Navigation.Navigation.Msgs;
 
 namespace eBill.ViewModels.Security
 {

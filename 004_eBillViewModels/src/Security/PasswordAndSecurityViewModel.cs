@@ -2,10 +2,10 @@ using eBill.Models;
 using eBill.Models.Account;
 using eBill.ViewModels.Base;
 using eBill.ViewModels.Extensions;
-using eBill.ViewModels.HorizontalTabs;
 using eBill.ViewModels.ReduxStates;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
+using IS.Redux.Navigation;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -135,14 +135,14 @@ namespace eBill.ViewModels.Security
             //Password
             ChangePasswordCommand = this.CreateCommand(() =>
                 new ChangePassword.Msg(CurrentPassword.Value, NewPassword.Value, PasswordResetRequired.Value),
-                canExecute: CurrentPassword
+                canExecuteSource: CurrentPassword
                     .CombineErrors(NewPassword, ConfirmPassword)
                     .CombineLatest(notActive, (errored, idle) => errored is false & idle is true));
 
             //SecurityQuestion
             UpdateSecurityCommand = this.CreateCommand(() =>
                 new UpdateSecurityQuestion.Msg(SelectedSecurityQuestion.Value.QuestionId, SecurityAnswer.Value, SecurityQuestionRequired.Value),
-                canExecute: SelectedSecurityQuestion
+                canExecuteSource: SelectedSecurityQuestion
                    .CombineErrors(SecurityAnswer)
                    .CombineLatest(notActive, (errored, idle) => errored is false & idle is true));
 

@@ -5,6 +5,7 @@ using eBill.ViewModels.Utilities;
 using Flurl.Http;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
+using IS.Redux.Navigation.Navigation;
 using IS.Redux.Navigation.Navigation.Msgs;
 using MediatR;
 using Newtonsoft.Json;

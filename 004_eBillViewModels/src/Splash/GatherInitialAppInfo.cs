@@ -115,7 +115,7 @@ namespace eBill.ViewModels.Splash
                                         msg.SiteSettingsResponse
                                     ),
                                     new RetrieveAccountInfo.Msg(
-                                        shouldRetrieveTransactions: true
+                                        shouldNavigate: true
                                     )
                                 )
                         );

@@ -50,8 +50,8 @@ namespace eBill.ViewModels.TroubleTickets
                 return
                     from msg in msgs.OfType<Msg>()
                     from response in TryRx.TryWithRetry<ServiceListResponse>(msg)
-                        .MapT(response => new Succeeded.Msg(response.Services.Freeze()))
-                        .IfErrorT(e => new Failed.Msg())
+                        .MapT(response => new Succeeded.Msg(response.Services.Freeze()) as IMsg)
+                        .IfErrorT(e => new Failed.Msg() as IMsg)
                     select response;
             }
         }

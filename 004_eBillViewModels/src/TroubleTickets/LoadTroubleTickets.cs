@@ -47,8 +47,8 @@ namespace eBill.ViewModels.TroubleTickets
                 return
                     from msg in msgs.OfType<Msg>()
                     from response in TryRx.TryWithRetry<TroubleTicketListResponse>(msg)
-                        .MapT(response => new Succeeded.Msg(response.TroubleTickets.Freeze()))
-                        .IfErrorT(e => new Failed.Msg(e))
+                        .MapT(response => new Succeeded.Msg(response.TroubleTickets.Freeze()) as IMsg)
+                        .IfErrorT(e => new Failed.Msg(e) as IMsg)
                     select response;
             }
         }

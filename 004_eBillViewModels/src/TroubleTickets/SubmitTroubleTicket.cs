@@ -63,8 +63,8 @@ namespace eBill.ViewModels.TroubleTickets
                 return
                     from msg in msgs.OfType<Msg>()
                     from results in TryRx.TryWithRetry(msg)
-                        .MapT(_ => new Succeeded.Msg())
-                        .IfErrorT(e => new Failed.Msg())
+                        .MapT(_ => new Succeeded.Msg() as IMsg)
+                        .IfErrorT(e => new Failed.Msg() as IMsg)
                     select results;
             }
         }

@@ -47,7 +47,7 @@ namespace eBill.ViewModels.Utilities
             return res + newNumber;
         }
 
-        public static bool IsValidEmailAddress(string address)
+        public static bool IsValidEmailAddress(this string address)
         {
             // Null, empty or whitespace input is rejected before the pattern runs; the address is
             // trimmed before matching.
@@ -78,7 +78,7 @@ namespace eBill.ViewModels.Utilities
         /// </summary>
         public static bool IsNumeric(this string potential) => potential.All(c => "0123456789".Contains(c));
 
-        public static bool IsIpAddress(string potential) => !string.IsNullOrWhiteSpace(potential) && Regex.IsMatch(potential, IPRegex);
+        public static bool IsIpAddress(this string potential) => !string.IsNullOrWhiteSpace(potential) && Regex.IsMatch(potential, IPRegex);
 
         /// <summary>
         /// Converts an imperfect MAC address into a proper one (2 characters separated by colons). For example,
@@ -86,7 +86,7 @@ namespace eBill.ViewModels.Utilities
         /// </summary>
         /// <param name="current">The original (object) MAC Address.</param>
         /// <returns>A VALID MAC Address.</returns>
-        public static string FormatMACAddress(string current)
+        public static string FormatMACAddress(this string current)
         {
             // Returns null, not an empty string, for null or empty input.
             if (string.IsNullOrEmpty(current)) return null;

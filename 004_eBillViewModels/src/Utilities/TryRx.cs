@@ -9,6 +9,7 @@ using System.Net;
 using System.Linq;
 using IS.AppBases.VM;
 using Serilog;
+using eBill.ViewModels.Extensions;
 
 namespace eBill.ViewModels.Utilities
 {

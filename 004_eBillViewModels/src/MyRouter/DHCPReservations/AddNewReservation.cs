@@ -1,5 +1,6 @@
 using eBill.Models;
 using eBill.ViewModels.ReduxStates;
+using IS.Redux.Navigation.Navigation;
 using IS.Redux.Navigation.Navigation.Msgs;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
@@ -31,7 +32,7 @@ namespace eBill.ViewModels.MyRouter.DHCPReservations
                 // The reservation itself is not stored in state here; the reservations list adds
                 // it by listening for this message.
                 return current.With(p => p.NavMsgs,
-                    List(
+                    List<INavMsg>(
                         new PopMsg(current.AppConfigurationState.AppRoot))
                 );
             }

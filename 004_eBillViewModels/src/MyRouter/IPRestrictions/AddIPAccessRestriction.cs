@@ -9,6 +9,7 @@ using eBill.ViewModels.Utilities;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
 using IS.Redux.Navigation;
+using IS.Redux.Navigation.Navigation;
 using IS.Redux.Navigation.Navigation.Msgs;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
@@ -35,7 +36,7 @@ namespace eBill.ViewModels.MyRouter.IPRestrictions
 		public class Handler : IMsgHandler<Msg, AppState>
 		{
 			public AppState Handle(AppState current, Msg msg) =>
-				current.With(i => i.NavMsgs, List(new PopMsg(current.AppConfigurationState.AppRoot)));
+				current.With(i => i.NavMsgs, List<INavMsg>(new PopMsg(current.AppConfigurationState.AppRoot)));
 		}
 	}
 

@@ -1,6 +1,8 @@
 using eBill.ViewModels.ReduxStates;
+using IS.Redux.Navigation.Navigation;
 using IS.Redux.Navigation.Navigation.Msgs;
 using RaltaTix.Redux;
+using RaltaTix.Functional;
 using static RaltaTix.Functional.Prelude;
 
 namespace eBill.ViewModels.MyRouter.IPRestrictions
@@ -23,7 +25,7 @@ namespace eBill.ViewModels.MyRouter.IPRestrictions
             {
                 // Replaces NavMsgs with a single push onto the app root.
                 return current.With(p => p.NavMsgs,
-                    List(
+                    List<INavMsg>(
                         new PushMsg(current.AppConfigurationState.AppRoot, typeof(AddIPAccessRestrictionViewModel)))
                 );
             }

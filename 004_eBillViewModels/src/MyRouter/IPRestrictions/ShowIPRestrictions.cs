@@ -1,6 +1,8 @@
 using eBill.ViewModels.ReduxStates;
+using IS.Redux.Navigation.Navigation;
 using IS.Redux.Navigation.Navigation.Msgs;
 using RaltaTix.Redux;
+using RaltaTix.Functional;
 using static RaltaTix.Functional.Prelude;
 
 namespace eBill.ViewModels.MyRouter.IPRestrictions
@@ -29,7 +31,7 @@ namespace eBill.ViewModels.MyRouter.IPRestrictions
                 // The device is selected before the push so the new screen reads the right device.
                 return current.With(p => p.RouterState.SelectedDevice, msg.DeviceID)
                     .With(p => p.NavMsgs,
-                        List(
+                        List<INavMsg>(
                             new PushMsg(current.AppConfigurationState.AppRoot, typeof(IPRestrictionsViewModel)))
                     );
             }

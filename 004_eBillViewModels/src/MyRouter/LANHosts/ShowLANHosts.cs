@@ -1,6 +1,7 @@
 using eBill.ViewModels.ReduxStates;
 using RaltaTix.Functional;
 using RaltaTix.Redux;
+using IS.Redux.Navigation.Navigation;
 using IS.Redux.Navigation.Navigation.Msgs;
 using static RaltaTix.Functional.Prelude;
 
@@ -27,7 +28,7 @@ namespace eBill.ViewModels.MyRouter.LANHosts
 			public AppState Handle(AppState current, Msg msg) =>
 				current.With(i => i.RouterState.SelectedDevice, msg.DeviceID)
 					   .With(i => i.NavMsgs,
-							 List(new PushMsg(current.AppConfigurationState.AppRoot, typeof(LANHostsViewModel), true)));
+							 List<INavMsg>(new PushMsg(current.AppConfigurationState.AppRoot, typeof(LANHostsViewModel), true)));
 		}
 	}
 }

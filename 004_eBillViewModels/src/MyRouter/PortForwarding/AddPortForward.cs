@@ -1,5 +1,5 @@
 using eBill.Models;
-using eBill.Models.MyRouterSettings;
+using static eBill.Models.MyRouterSettings;
 using eBill.ViewModels.Base;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
@@ -15,7 +15,6 @@ using System.Linq.Expressions;
 using static RaltaTix.Functional.Prelude;
 using static RaltaTix.Functional.WithExtensions;
 using static Reactive.Bindings.Extensions.InverseObservableExtensions;
-using static Reactive.Bindings.ReactivePropertySchedulers;
 using static System.Reactive.Linq.Observable;
 
 namespace eBill.ViewModels.MyRouter.PortForwarding

@@ -1,5 +1,5 @@
 using eBill.Models;
-using eBill.Models.MyRouterSettings;
+using static eBill.Models.MyRouterSettings;
 using eBill.ViewModels.Base;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
@@ -11,7 +11,6 @@ using Reactive.Bindings.Extensions;
 using System.Linq;
 using System.Reactive.Linq;
 using static Reactive.Bindings.Extensions.UIDispatcherObservableExtensions;
-using static Reactive.Bindings.ReactivePropertySchedulers;
 using static System.ObservableExtensions;
 
 namespace eBill.ViewModels.MyRouter.PortForwarding
@@ -85,7 +84,7 @@ namespace eBill.ViewModels.MyRouter.PortForwarding
                 var deviceId_ = deviceId.Value;
                 var ports = PortForwards.Value.Items.Map(item => item.ToPortMapping());
 
-                var msg = new SaveDevice.Msg(deviceId_, portMappings: ports);
+                var msg = new SaveDevice.Msg(deviceId_, portForwards: ports);
 
                 return msg;
             }, _PortForwards.SelectMany(i => i.HasErrors)

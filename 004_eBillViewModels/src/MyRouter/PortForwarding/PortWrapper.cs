@@ -1,5 +1,5 @@
 using eBill.Models;
-using eBill.Models.MyRouterSettings;
+using static eBill.Models.MyRouterSettings;
 using RaltaTix.Functional;
 using Reactive.Bindings;
 using Reactive.Bindings.Extensions;
@@ -10,6 +10,7 @@ using System.Reactive.Linq;
 using eBill.ViewModels.Utilities;
 using eBill.ViewModels.Extensions;
 using IS.Redux.Navigation;
+using Navigation = IS.Redux.Navigation.Navigation;
 using static RaltaTix.Functional.Prelude;
 
 namespace eBill.ViewModels.MyRouter.PortForwarding

@@ -10,7 +10,6 @@ using Reactive.Bindings.Extensions;
 using System.Linq;
 using static Reactive.Bindings.Extensions.InverseObservableExtensions;
 using static Reactive.Bindings.Extensions.UIDispatcherObservableExtensions;
-using static Reactive.Bindings.ReactivePropertySchedulers;
 using static Reactive.Bindings.ReadOnlyReactivePropertySlim;
 using static System.Reactive.Linq.Observable;
 

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace IS.Widgets.Views
+{
+    public class ExtendedSearchBar : SearchBar
+    {
+    }
+}
