@@ -9,7 +9,6 @@ using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Security;
 using eBill.ViewModels.Utilities;
 using Flurl.Http;
-using FFImageLoading.Config;
 using IS.Redux.Forms;
 using IS.Redux.Forms.Navigation;
 using SimpleInjector;
@@ -25,18 +24,18 @@ using RaltaTix.Redux;
 using Reactive.Bindings;
 using Syncfusion.Licensing;
 using Lottie.Forms;
-using eBill.ViewModels.Notifications;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Reactive.Concurrency;
 using IS.Essentials;
-using eBill.Forms.Utilities.Notifications;
-using eBill.Models.StyleGuide;
+using static eBill.Models.StyleGuide;
 using static RaltaTix.Functional.Prelude;
 using SimpleInjectorContainer = SimpleInjector.Container;
+using SiteSettings = eBill.ViewModels.LocateCompany.SiteSettings;
 
 [assembly: ExportFont("IcoFontSolid.ttf", Alias = "IcoFontSolid")]
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 
 namespace eBill.Forms
 {
@@ -62,6 +61,9 @@ namespace eBill.Forms
             MainPage = new ContentPage();
 
             InitializeComponent();
+
+            // The licences page reads the library list and licence texts of this assembly.
+            IS.Licensing.Licensing.Init(GetType().GetTypeInfo().Assembly);
 
             // init container
             Container = container

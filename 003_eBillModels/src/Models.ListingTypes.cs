@@ -12,6 +12,10 @@ namespace eBill.Models
 
         // The names the directory search uses for the same values.
         People = Residential,
-        All = Unspecified
+        All = Unspecified,
+
+        // The names the listing icons use: a private home, and a public body's listing.
+        Property = Residential,
+        NonResidential = Government
     }
 }

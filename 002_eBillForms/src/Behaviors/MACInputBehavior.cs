@@ -1,4 +1,3 @@
-using eBill.Models.Converters;
 using eBill.ViewModels.Utilities;
 using System;
 using Xamarin.Forms;

@@ -3,8 +3,6 @@ using eBill.ViewModels.Contacts;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using IS.Redux;
-using eBill.ViewModels.Parameters;
-using eBill.Models.Contacts;
 using eBill.Forms.BasePages;
 using IS.Widgets.Converters;
 using Xamarin.CommunityToolkit.Effects;
@@ -17,6 +15,7 @@ namespace eBill.Forms.Contacts
         public ManageContactInfoPage()
 		{
             InitializeComponent();
+            ContactsView.ItemTemplate = CreateContactTemplate();
 		}
 
 		private DataTemplate CreateContactTemplate()

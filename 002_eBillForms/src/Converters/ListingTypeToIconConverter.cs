@@ -13,7 +13,7 @@ namespace eBill.Forms.Converters
             return value switch
             {
                 ListingTypes.Property => "\uE065",
-                ListingTypes.Residential => "\uF0B1",
+                ListingTypes.Business => "\uF0B1",
                 ListingTypes.NonResidential => "\uF64F",
                 _ => string.Empty
             };

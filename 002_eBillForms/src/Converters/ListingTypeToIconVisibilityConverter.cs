@@ -13,7 +13,7 @@ namespace eBill.Forms.Converters
             return value switch
             {
                 ListingTypes.Property => true,
-                ListingTypes.Residential => true,
+                ListingTypes.Business => true,
                 ListingTypes.NonResidential => true,
                 _ => false
             };

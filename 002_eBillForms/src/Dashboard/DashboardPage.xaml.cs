@@ -8,6 +8,7 @@ namespace eBill.Forms.Dashboard
         {
             // Builds the layout from markup; named elements stay null until then.
             InitializeComponent();
+            BindableLayout.SetItemTemplate(PrepaidPlansLayout, new DataTemplate(LoadDataTemplate));
         }
     }
 }

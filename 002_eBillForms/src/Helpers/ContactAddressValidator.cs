@@ -23,7 +23,7 @@ namespace eBill.Forms.Helpers
 
             Source = new TaskCompletionSource<ContactAddress>(this);
 
-            Device.BeginInvokeOnMainThread
+            Xamarin.Forms.Device.BeginInvokeOnMainThread
             (
                 () =>
                 {

@@ -21,8 +21,6 @@ using IS.AppBases.VM;
 using SQLite;
 using eBill.ViewModels.Document;
 using eBill.Forms.Utilities;
-using eBill.ViewModels.UploadDocument;
-using IS.Licensing.Forms;
 using eBill.ViewModels.Contacts;
 using Xamarin.Forms;
 

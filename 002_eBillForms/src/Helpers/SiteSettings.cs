@@ -7,7 +7,7 @@ using RaltaTix.Redux;
 using eBill.ViewModels.LocateCompany;
 using eBill.ViewModels.ReduxStates;
 using Xamarin.Forms;
-using eBill.Models.StyleGuide;
+using static eBill.Models.StyleGuide;
 
 namespace eBill.Forms.Helpers
 {

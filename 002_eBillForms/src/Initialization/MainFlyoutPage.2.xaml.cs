@@ -8,7 +8,6 @@ using eBill.ViewModels.Utilities;
 using MediatR;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
-using Syncfusion.SfPicker.XForms;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -16,7 +15,6 @@ using Xamarin.Forms.Xaml;
 
 namespace eBill.Forms.Initialization
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainFlyoutPage : FlyoutPage
     {
         /// <summary>

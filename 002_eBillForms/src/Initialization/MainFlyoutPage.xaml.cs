@@ -17,6 +17,7 @@ namespace eBill.Forms.Initialization
         public MainFlyoutPage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(CustomMenu, CreateAdditionalMenuItemTemplate());
         }
 
         protected override void OnBindingContextChanged()

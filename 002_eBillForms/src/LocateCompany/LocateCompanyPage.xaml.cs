@@ -1,9 +1,6 @@
 using eBill.Forms.BasePages;
-using eBill.Forms.Core;
 using eBill.ViewModels.LocateCompany;
 using IS.Redux.Navigation;
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

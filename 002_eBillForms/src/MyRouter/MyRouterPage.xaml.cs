@@ -1,3 +1,4 @@
+using System;
 using eBill.Forms.BasePages;
 using eBill.ViewModels.MyRouter;
 using eBill.ViewModels.Base;

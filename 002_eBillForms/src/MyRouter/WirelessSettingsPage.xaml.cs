@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using AppBases.ViewModels;
 using eBill.ViewModels.Utilities;
 
 namespace eBill.Forms.MyRouter

@@ -1,9 +1,6 @@
 using eBill.Forms.BasePages;
 using IS.AppBases.VM;
-using IS.Essentials.Interfaces;
-using IS.Widgets.Navigation;
 using System.Reactive.Linq;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace eBill.Forms.Payments
 {
-	 [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SubmitPaymentPage : BasePage
 	{
 		 private static DataTemplate CreateAutoRenewItemTemplate()

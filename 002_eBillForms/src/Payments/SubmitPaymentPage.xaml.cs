@@ -39,6 +39,8 @@ namespace eBill.Forms.Payments
             // Binds the web view's width to the page's width so the terms wrap to the screen and
             // the reported content height matches.
             TermsWebView.SetBinding(WidthRequestProperty, new Binding(nameof(Width), source: this));
+
+            BindableLayout.SetItemTemplate(AutoRenewLayout, CreateAutoRenewItemTemplate());
         }
 
         protected override void OnSizeAllocated(double width, double height)

@@ -12,6 +12,8 @@ namespace eBill.Forms.Resources
         {
             InitializeComponent();
             Add("AlertPageTemplate", new ControlTemplate(CreateAlertPage));
+            Add("CheckedRadioTemplate", new ControlTemplate(new bf().LoadDataTemplate));
+            Add("ChangesBanner", new ControlTemplate(() => UnsavedChangesAlertTemplate.CreateContent()));
         }
 
         private View CreateAlertPage()
@@ -30,9 +32,9 @@ namespace eBill.Forms.Resources
                     source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(BasePage))),
                 Value = "True"
             };
-            // The PagePadding lookup runs each time a page applies the template, so the key must
-            // be defined by then or the lookup throws.
-            padTrigger.Setters.Add(new Setter { Property = View.MarginProperty, Value = this["PagePadding"] });
+            // The PagePadding lookup (an application resource) runs each time a page applies the
+            // template, so the key must be defined by then or the lookup throws.
+            padTrigger.Setters.Add(new Setter { Property = View.MarginProperty, Value = Application.Current.Resources["PagePadding"] });
             alertView.Triggers.Add(padTrigger);
 
             var layout = new StackLayout { Spacing = 0 };

@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using eBill.Forms.Controls;
 using eBill.Models.Alerts;
+using eBill.ViewModels.Alerts;
 
 namespace eBill.Forms.Resources
 {
@@ -12,12 +13,12 @@ namespace eBill.Forms.Resources
         private DataTemplate UnsavedChangesAlertTemplate => new DataTemplate(() => new AlertBubble
         {
             HorizontalOptions = LayoutOptions.FillAndExpand,
-            BindingContext = new AlertMessage
+            BindingContext = new AlertWrapper(new AlertMessage
             {
                 MessageStringHTML = "Changes have been made to the items on this page. Leaving will discard those changes.",
                 Severity = MessageSeverity.Warning,
                 Type = MessageType.Inline,
-            },
+            }),
         });
 
         /// <summary>

@@ -1,7 +1,7 @@
 using RaltaTix.Functional;
 using System;
 using System.Reactive.Linq;
-using eBill.Models.StyleGuide;
+using static eBill.Models.StyleGuide;
 using eBill.ViewModels.ReduxStates;
 using IS.Essentials;
 using static RaltaTix.Functional.F;

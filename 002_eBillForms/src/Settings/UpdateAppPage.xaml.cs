@@ -2,7 +2,6 @@ using Xamarin.CommunityToolkit;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using eBill.ViewModels.Settings;
-using eBill.ViewModels.Startup;
 
 namespace eBill.Forms.Settings
 {

@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Linq;
 using System.Reactive.Disposables;
 using Flurl.Http.Configuration;
+using Flurl;
 using Flurl.Http;
 
 

@@ -38,7 +38,7 @@ namespace eBill.Forms.Utilities
                     i => ConnectivityChanged -= i
                 )
                 .Select(i =>
-                i.EventArgs.NetworkAccess == NetworkAccess.Internet
+                i.EventArgs.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet
                 ).StartWith(CurrentIsConnected())
                 .Select(i => i)
                 .DistinctUntilChanged()
@@ -56,6 +56,6 @@ namespace eBill.Forms.Utilities
         /// Only full Internet access counts; Local or ConstrainedInternet access reads as false.
         /// </summary>
         static bool CurrentIsConnected() =>
-        NetworkAccess == NetworkAccess.Internet;
+        Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet;
     }
 }

@@ -19,6 +19,8 @@ namespace eBill.Models.Alerts
         Custom,
         TransactionFee,
         DelinquentNotice,
-        AutoPay
+        AutoPay,
+        // Shown inside a page rather than in the alert list.
+        Inline
     }
 }

@@ -301,6 +301,13 @@ namespace eBill.ViewModels.LocateCompany
         [SuppressMessage("ReSharper", "UnusedType.Global", Justification = "Used at Runtime")]
         public class RequestHandler : IRequestHandler<Msg, Lst<CompanyInfo>>
         {
+            private IApplicationConfig AppConfig { get; }
+
+            public RequestHandler(IApplicationConfig appConfig)
+            {
+                AppConfig = appConfig;
+            }
+
             /// <summary>
             /// Handles a request
             /// </summary>
@@ -311,7 +318,7 @@ namespace eBill.ViewModels.LocateCompany
             {
                 // The zip code is the only query parameter; when ZipCode is null the parameter is
                 // not set.
-                var result = await "https://gateway.example/api/companies/branding/lookup"
+                var result = await AppConfig.CompanyLookupAddress
                     .SetQueryParam("zipCode", request.ZipCode)
                     .WithJsonAccept()
                     .WithMGApiKey()

@@ -130,7 +130,7 @@ namespace eBill.ViewModels.LocateCompany
       public async Task<CI> Handle(Msg request, CancellationToken cancellationToken)
       {
         var url =
-          "https://mobilegateway.example/api/companies/branding/lookup"
+          AppConfig.BrandingLookupAddress
             .SetQueryParam("BrandingToken", request.BrandingToken, false, NullValueHandling.Remove)
             .WithJsonAccept();
 

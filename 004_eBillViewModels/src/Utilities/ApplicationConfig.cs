@@ -12,5 +12,7 @@ namespace eBill.ViewModels.Utilities
         public Guid ID { get; set; }
         public string AndroidStoreAddress { get; set; }
         public string AppleStoreAddress { get; set; }
+        public string CompanyLookupAddress { get; set; }
+        public string BrandingLookupAddress { get; set; }
     }
 }

@@ -15,5 +15,11 @@ namespace eBill.ViewModels.Utilities
         string AndroidStoreAddress { get; }
 
         string AppleStoreAddress { get; }
+
+        /// <summary> The gateway's company lookup by zip code. </summary>
+        string CompanyLookupAddress { get; }
+
+        /// <summary> The gateway's company lookup by branding token. </summary>
+        string BrandingLookupAddress { get; }
     }
 }
