@@ -25,6 +25,8 @@ namespace PhoneHost
             Directory.CreateDirectory(dataDir);
             // The app's private folder (LocalApplicationData, where its database lives) is the data folder.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataDir);
+            // Xamarin.Essentials' folders (the cache holds invoices and notices shown) are in the data folder.
+            Xamarin.Essentials.Platform.Init(dataDir);
             DependencyService.RegisterSingleton<IAnimationHelper>(new AnimationHelper());
             return Phone.Start(phone =>
             {

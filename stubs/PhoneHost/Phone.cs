@@ -59,6 +59,8 @@ namespace PhoneHost
             var phone = new Phone(platform, output);
             platform.Crashed += phone.Crash;
             platform.UriOpened += phone.Opened;
+            platform.QuitRequested += phone.Quit;
+            Xamarin.Essentials.Launcher.Opened += phone.Opened;
             platform.Invoke(() =>
             {
                 MessagingCenter.Subscribe<Page, AlertArguments>(phone, Page.AlertSignalName, (page, args) => phone.Show(args));
@@ -222,6 +224,7 @@ namespace PhoneHost
                 controller.DetailBounds = ScreenArea;
                 controller.FlyoutBounds = new Rectangle(0, 0, ScreenArea.Width * 0.8, ScreenArea.Height);
                 if (_drawers.Add(flyout))
+                {
                     controller.BackButtonPressed += (sender, e) =>
                     {
                         // The drawer closes on the back key before anything else hears it.
@@ -231,6 +234,13 @@ namespace PhoneHost
                             e.Handled = true;
                         }
                     };
+                    // A menu choice that changes the detail closes the drawer, as the platform's drawer does.
+                    flyout.PropertyChanged += (sender, e) =>
+                    {
+                        if (e.PropertyName == nameof(FlyoutPage.Detail))
+                            flyout.IsPresented = false;
+                    };
+                }
             }
 
             if (root.Bounds != ScreenArea)
@@ -524,25 +534,30 @@ namespace PhoneHost
                 ((ActionSheetArguments)dialog).SetResult(button);
         }
 
-        /// <summary>The app is closed: it is sent to sleep first, as a phone does before ending it.</summary>
+        /// <summary>The app is closed: it is sent to sleep first, as a phone does before ending it. The UI thread stays for the next start.</summary>
         public void Quit()
         {
             if (HasQuit)
                 return;
             _platform.Invoke(() =>
             {
+                HasQuit = true;
                 if (!_asleep)
                     App?.SendSleep();
-                // The app's window goes, and its popups with it.
+                // The app's window goes, and its pages and popups with it.
+                foreach (var page in _appeared)
+                    Guard(((IPageController)page).SendDisappearing);
+                _appeared = new List<Page>();
                 if (PopupNavigation.Instance.PopupStack.Count > 0)
                     PopupNavigation.Instance.PopAllAsync();
                 MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
                 MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             });
-            HasQuit = true;
             _refresh?.Dispose();
             _platform.Crashed -= Crash;
             _platform.UriOpened -= Opened;
+            _platform.QuitRequested -= Quit;
+            Xamarin.Essentials.Launcher.Opened -= Opened;
         }
 
         /// <summary>Counts the HTTP requests out, so a script waits for their answers before its next command.</summary>

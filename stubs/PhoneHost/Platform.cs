@@ -24,7 +24,7 @@ namespace PhoneHost
         readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         readonly HashSet<Timer> _timers = new HashSet<Timer>();
         readonly Thread _thread;
-        readonly string _storageDir;
+        string _storageDir;
         int _pending;
 
         public static Platform Current { get; private set; }
@@ -49,6 +49,8 @@ namespace PhoneHost
         {
             var first = Current == null;
             Current = Current ?? new Platform(storageDir);
+            // Each app started keeps its files in its own folder.
+            Current._storageDir = storageDir;
             Device.PlatformServices = Current;
             Device.Info = new ScreenInfo();
             Device.SetIdiom(TargetIdiom.Phone);

@@ -65,7 +65,9 @@ namespace eBill.Tests.Forms
                 null, new[] { "{0}Page", "{0}Popup" });
             var store = container.GetInstance<IStore<NavState>>();
             navigator = container.GetInstance<IFormsReduxNavigator>();
-            store.Start();
+            // The navigator works on the UI thread, as the store that drives it; each step is checked once it is done.
+            FormsPlatform.OnUi(store.Start);
+            FormsPlatform.WaitIdle();
             return store;
         }
 
@@ -77,6 +79,7 @@ namespace eBill.Tests.Forms
             Start(out var navigator);
 
             navigator.SetAppRoot(typeof(NavCustomViewModel));
+            FormsPlatform.WaitIdle();
             Assert.IsType<NavSpecialScreen>(Main.RootPage);
             Assert.IsType<NavCustomViewModel>(Main.RootPage.BindingContext);
 
@@ -99,18 +102,20 @@ namespace eBill.Tests.Forms
             Assert.IsType<NavHomePage>(Main.RootPage);
 
             var home = typeof(NavHomeViewModel);
-            store.Dispatch(new Navigate(
+            FormsPlatform.OnUi(() => store.Dispatch(new Navigate(
                 new PushMsg(home, typeof(NavDetailViewModel)),
                 new PushMsg(home, typeof(NavOtherViewModel)),
                 new InsertBeforeMsg(home, typeof(NavOtherViewModel), typeof(NavExtraViewModel)),
                 new RemoveMsg(home, typeof(NavDetailViewModel)),
-                new PushPopupMsg(typeof(NavChoiceViewModel))));
+                new PushPopupMsg(typeof(NavChoiceViewModel)))));
+            FormsPlatform.WaitIdle();
 
             Assert.Equal(new[] { typeof(NavHomePage), typeof(NavExtraPage), typeof(NavOtherPage) },
                          Main.Navigation.NavigationStack.Select(page => page.GetType()));
             Assert.IsType<NavChoicePopup>(PopupNavigation.Instance.PopupStack.Single());
 
-            store.Dispatch(new Navigate(new PopPopupMsg(), new PopMsg(home)));
+            FormsPlatform.OnUi(() => store.Dispatch(new Navigate(new PopPopupMsg(), new PopMsg(home))));
+            FormsPlatform.WaitIdle();
 
             Assert.Equal(new[] { typeof(NavHomePage), typeof(NavExtraPage) },
                          Main.Navigation.NavigationStack.Select(page => page.GetType()));

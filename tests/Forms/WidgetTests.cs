@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Concurrency;
 using eBill.Tests.Support;
 using IS.Widgets.Converters;
 using IS.Widgets.Extensions;
@@ -86,7 +87,8 @@ namespace eBill.Tests.Forms
         [Fact]
         public void ValidationView_shows_the_errors_of_the_bound_reactive_property_once_they_change()
         {
-            var choice = new ReactiveProperty<string>().SetValidateNotifyError(value => value == null ? "Must select a recovery method." : null);
+            // Raised at once: by default a reactive property raises its events later, on the UI thread.
+            var choice = new ReactiveProperty<string>(ImmediateScheduler.Instance).SetValidateNotifyError(value => value == null ? "Must select a recovery method." : null);
             var context = new ReactiveValidationContext();
             context.SetBinding(ValidationContext.ErrorContextProperty, new RxValidationBindingExtension { Path = "Choice" }.ProvideValue(null));
             var view = new ValidationView { BindingContext = new { Choice = choice } };

@@ -39,8 +39,9 @@ namespace eBill.Tests.FormsApp
             Assert.All(libraries, library => Assert.Contains("Permission", library.GetLicenseFile(), System.StringComparison.OrdinalIgnoreCase));
         }
 
+        // Bindings carry a change made off the UI thread over to it later; the views live on the UI thread.
         [Fact]
-        public void Menu_rows_and_labeled_check_boxes_answer_a_tap()
+        public void Menu_rows_and_labeled_check_boxes_answer_a_tap() => FormsPlatform.OnUi(() =>
         {
             var tapped = default(object);
             var row = new IconWrapper { Command = new Command(p => tapped = p), CommandParameter = "Outage Map" };
@@ -55,7 +56,7 @@ namespace eBill.Tests.FormsApp
             Assert.True(source.IsToggled);
             Tap(((StackLayout)box.Content).Children.OfType<Label>().Single());
             Assert.False(source.IsToggled);
-        }
+        });
 
         static void Tap(View view)
         {

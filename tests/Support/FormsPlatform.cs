@@ -1,13 +1,13 @@
-// Stands in for Xamarin.Forms' platform (Forms.Init) in tests: the calling thread is the UI
-// thread, so what is sent to the main thread runs at once; what tests never reach throws.
+// The Xamarin.Forms platform of the whole test process: PhoneHost's platform, whose one UI thread
+// lives as long as the process, as a phone's main thread does. Tests that start the App and tests
+// of pages and controls share it.
 using System;
 using System.IO;
-using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
-using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Internals;
+using Reactive.Bindings;
 using Xunit;
+using Platform = PhoneHost.Platform;
 
 namespace eBill.Tests.Support
 {
@@ -15,36 +15,33 @@ namespace eBill.Tests.Support
     [CollectionDefinition("Xamarin.Forms", DisableParallelization = true)]
     public class FormsCollection { }
 
-    public sealed class FormsPlatform : IPlatformServices, ISystemResourcesProvider
+    public static class FormsPlatform
     {
-        static FormsPlatform _current;
-
-        public static void Init()
+        /// <summary>
+        /// Forms.Init, before any test runs: ReactiveProperty binds its UI scheduler to the first
+        /// thread with a synchronization context that makes one, which must be the UI thread, not
+        /// a test thread.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Start()
         {
-            if (_current != null) return;
-            var platform = _current = new FormsPlatform();
-            Device.PlatformServices = platform;
-            DependencyService.RegisterSingleton<ISystemResourcesProvider>(platform);
+            var platform = Platform.Init(Path.Combine(Path.GetTempPath(), "ebill-tests-files"));
+            platform.Invoke(UIDispatcherScheduler.Initialize);
         }
 
-        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        /// <summary> The platform is set up when the tests load; this only names that a test needs it. </summary>
+        public static void Init() { }
 
-        public bool IsInvokeRequired => false;
-        public void BeginInvokeOnMainThread(Action action) => action();
-        public string RuntimePlatform => Device.Android;
-        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-        public OSAppTheme RequestedTheme => OSAppTheme.Light;
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
+        /// <summary> Runs code on the UI thread, where pages and view models live, and waits for it. </summary>
+        public static void OnUi(Action action) => Platform.Current.Invoke(action);
 
-        public Ticker CreateTicker() => throw new NotSupportedException();
-        public string GetHash(string input) => throw new NotSupportedException();
-        public string GetMD5Hash(string input) => throw new NotSupportedException();
-        public Color GetNamedColor(string name) => throw new NotSupportedException();
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-        public void OpenUriAction(Uri uri) => throw new NotSupportedException();
-        public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
-        public void QuitApplication() => throw new NotSupportedException();
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
+        public static T OnUi<T>(Func<T> function) => Platform.Current.Invoke(function);
+
+        /// <summary> Waits until nothing is queued or running on the UI thread. </summary>
+        public static void WaitIdle()
+        {
+            while (!Platform.Current.IsIdle)
+                Thread.Sleep(10);
+        }
     }
 }

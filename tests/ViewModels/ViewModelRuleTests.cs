@@ -181,6 +181,9 @@ namespace eBill.Tests.ViewModels
         }
     }
 
+    // A 401 or 409 reaches the Flurl error handler that a started App sets process-wide, so these
+    // run apart from the tests that start it.
+    [Collection("Xamarin.Forms")]
     public class RequestErroredTests
     {
         static async Task<string> Alert(Func<Task> call)

@@ -146,8 +146,8 @@ namespace eBill.ViewModels.DirectorySearch
 					Cities.SelectedItem.Value.City == AllCities ? null : Cities.SelectedItem.Value.City);
 			}, CanSearch);
 
-			DialNumberCommand = this.CreateCommand<string>(number => new DialNumber.Msg(number));
-			OpenAddressCommand = this.CreateCommand<string>(address => new LaunchMap.Msg(address));
+			DialNumberCommand = this.CreateCommand<AppState, string>(number => new DialNumber.Msg(number));
+			OpenAddressCommand = this.CreateCommand<AppState, string>(address => new LaunchMap.Msg(address));
 		}
 
 		private const string AllCities = "All Cities";

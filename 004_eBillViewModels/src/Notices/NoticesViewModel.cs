@@ -25,7 +25,7 @@ namespace eBill.ViewModels.Notices
             Notices = Store.Project(i => i.CompanyInfoState.Notices)
                 .Select(i => i.OrderBy(x => x.DisplayOrder).Freeze()).ToReadOnlyReactiveProperty().AddTo(Disposables);
             ShowBillStufferCommand =
-                this.CreateCommand<NoticeWrapper>(wrapper => new DisplayNotice.Msg(wrapper));
+                this.CreateCommand<AppState, NoticeWrapper>(wrapper => new DisplayNotice.Msg(wrapper));
 
         }
     }
