@@ -1,8 +1,8 @@
 // Stands in for the Android WebView renderer and the script bridge of the app's web views: loads a
 // view's address with the view's own headers and reports Navigating/Navigated, shows the page's
-// form fields, posts a form, and hands the callback the response names ({"method":..,
-// "parameters":..}, the JSON body or a JSON script element that the page's script sends) to the
-// bridge, as the page's script would.
+// form fields (a page without a form: its text), posts a form, and hands the callback the response
+// names ({"method":.., "parameters":..}, the JSON body or a JSON script element that the page's
+// script sends) to the bridge, as the page's script would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +51,9 @@ namespace PhoneHost
             add(depth, $"[web {shown.Url ?? "(no address)"}] {shown.Status}{(string.IsNullOrEmpty(title) ? "" : " - " + title)}", view, null);
             foreach (var field in Fields(FormOf(shown)))
                 add(depth + 1, $"{field.Key} = {field.Value}", view, null);
+            if (FormOf(shown) == null)
+                foreach (var text in Texts(shown.Page))
+                    add(depth + 1, text, view, null);
         }
 
         void Load(WebView view)
@@ -148,6 +151,15 @@ namespace PhoneHost
         }
 
         static HtmlNode FormOf(Shown shown) => shown.Page?.DocumentNode.SelectSingleNode("//form");
+
+        /// <summary>What a page without a form shows: its headings, paragraphs, table rows (cells split by " | ") and preformatted lines; an inline page may have no body.</summary>
+        static IEnumerable<string> Texts(HtmlDocument page) =>
+            (page?.DocumentNode.SelectNodes("//*[self::h1 or self::h2 or self::h3 or self::p or self::tr or self::pre]") ?? Enumerable.Empty<HtmlNode>())
+                .SelectMany(block => block.Name == "tr"
+                    ? new[] { string.Join(" | ", block.ChildNodes.Where(cell => cell.Name == "td" || cell.Name == "th").Select(cell => HtmlEntity.DeEntitize(cell.InnerText).Trim())) }
+                    : block.Name == "pre" ? HtmlEntity.DeEntitize(block.InnerText).Split('\n') : new[] { HtmlEntity.DeEntitize(block.InnerText) })
+                .Select(text => text.Trim())
+                .Where(text => text.Length > 0);
 
         /// <summary>The named fields a form sends, with the values it starts with.</summary>
         static Dictionary<string, string> Fields(HtmlNode form)

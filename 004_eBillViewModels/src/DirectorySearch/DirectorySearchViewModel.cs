@@ -158,7 +158,7 @@ namespace eBill.ViewModels.DirectorySearch
 		/// </summary>
 		private static Lst<ListingTypeWrapper> GetCategorySource()
 		{
-			var listings = Enum.GetValues(typeof(ListingTypes)).Cast<ListingTypes>().Select(i => new ListingTypeWrapper(i)).ToList();
+			var listings = Enum.GetValues(typeof(ListingTypes)).Cast<ListingTypes>().Distinct().Select(i => new ListingTypeWrapper(i)).ToList();
 			var allCategoryIndex = listings.FindIndex(i => i.ListingType == ListingTypes.All);
 			var all = listings[allCategoryIndex];
 			listings.RemoveAt(allCategoryIndex);
