@@ -3,7 +3,8 @@
 // (/api/companies/branding/lookup), which can't be had here. Each company's ApiUrl is
 // {this server}/{company id}. The state is loaded from seed.json beside the program and kept in
 // memory. Start: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080
-// Options: --Seed <file>, --MinAppVersion <version> (overrides the seed's minimum app version).
+// Options: --Seed <file>, --MinAppVersion <version> (overrides the seed's minimum app version),
+// --TokenKey <text> (signs the tokens, so a run with the same key takes the logins of an earlier run).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,7 @@ using eBill.Models.PasswordRecovery;
 using eBill.Models.Registration;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -42,7 +44,7 @@ var tokens = new Dictionary<string, Session>();
 var paySessions = new Dictionary<Guid, PaySession>();
 var recoveries = new Dictionary<Guid, Recovery>();
 var cardForms = new Dictionary<Guid, Session>();
-var jwtKey = RandomNumberGenerator.GetBytes(32);
+var jwtKey = app.Configuration["TokenKey"] is string tokenKey ? SHA256.HashData(Encoding.UTF8.GetBytes(tokenKey)) : RandomNumberGenerator.GetBytes(32);
 var gate = new SemaphoreSlim(1);
 var nextId = 5000;
 const string AppAgent = "eBill Mobile App/";
@@ -283,6 +285,15 @@ auth.MapPost("/v2/webuser/emails", (HttpContext ctx, EmailRequest r) =>
 });
 auth.MapDelete("/v2/webuser/emails/{email}", (HttpContext ctx, string email) =>
     Usr(ctx).SecondaryEmails.RemoveAll(e => Same(e, Uri.UnescapeDataString(email))) > 0 ? Results.Ok() : Fail(400, 100, "That e-mail address is not on this login."));
+// The primary e-mail (also a sign-in name); the route is the one the app's UpdatePrimaryEmail calls.
+auth.MapPut("/v2/webuser/emails/primary", (HttpContext ctx, EmailRequest r) =>
+{
+    var user = Usr(ctx);
+    if (!IsEmail(r.Email)) return Fail(400, 100, "Enter a valid e-mail address.");
+    if (FindUser(Co(ctx), r.Email) is { } other && other != user) return Fail(400, 100, "That e-mail address is used by another login.");
+    user.PrimaryEmail = r.Email.Trim();
+    return Results.Ok();
+});
 authAny.MapPost("/v2/webuser/password", (HttpContext ctx, PasswordRequest r) =>
 {
     var user = Usr(ctx);
@@ -627,7 +638,7 @@ Account Acc(HttpContext ctx) => seed.Accounts.First(a => a.AccountID == Se(ctx).
 IResult Authorize(HttpContext ctx, bool conflicts)
 {
     var header = ctx.Request.Headers.Authorization.ToString();
-    if (!header.StartsWith("Bearer ") || !tokens.TryGetValue(header.Substring(7).Trim(), out var session) || session.Company != Co(ctx).Id)
+    if (!header.StartsWith("Bearer ") || Known(header.Substring(7).Trim()) is not { } session || session.Company != Co(ctx).Id)
         return Results.Unauthorized();
     var user = FindUser(Co(ctx), session.Username);
     if (user == null || !user.IsActive || !user.Accounts.Contains(session.Aid)) return Results.Unauthorized();
@@ -639,6 +650,17 @@ IResult Authorize(HttpContext ctx, bool conflicts)
             Message = code == (int)ConflictCodes.PasswordResetRequired ? "Your password must be changed before you continue." : "Please choose a security question before you continue.",
         }, 409);
     return null;
+}
+
+// A token issued in this run, or one signed with this run's key in an earlier run.
+Session Known(string token)
+{
+    var parts = token.Split('.');
+    if (tokens.TryGetValue(token, out var session) || parts.Length != 3
+        || parts[2] != WebEncoders.Base64UrlEncode(HMACSHA256.HashData(jwtKey, Encoding.UTF8.GetBytes(parts[0] + "." + parts[1]))))
+        return session;
+    var claims = JsonConvert.DeserializeObject<Dictionary<string, object>>(Encoding.UTF8.GetString(WebEncoders.Base64UrlDecode(parts[1])));
+    return tokens[token] = new Session { Company = (string)claims["cid"], Username = (string)claims["sub"], Aid = Convert.ToInt32(claims["aid"]) };
 }
 
 string Issue(Session session)

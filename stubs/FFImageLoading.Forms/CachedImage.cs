@@ -124,6 +124,9 @@ namespace FFImageLoading.Forms
         {
             switch (source)
             {
+                // As FFImageLoading's URL source: a data URL is decoded, any other address fetched.
+                case DataUrlImageSource data when !data.DataUrl.StartsWith("data:"):
+                    return await Http.GetByteArrayAsync(data.DataUrl);
                 case DataUrlImageSource data:
                     return Convert.FromBase64String(data.DataUrl.Substring(data.DataUrl.IndexOf(',') + 1));
                 case UriImageSource uri:

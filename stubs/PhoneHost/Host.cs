@@ -19,8 +19,11 @@ namespace PhoneHost
 {
     public static class Host
     {
-        /// <summary>Starts the app with its files in dataDir and the company lookups sent to server.</summary>
-        public static Phone Start(string dataDir, Uri server, TextWriter output)
+        /// <summary>
+        /// Starts the app with its files in dataDir and the company lookups sent to server;
+        /// configure, if given, sets more of the app's configuration (its ID) as a build would.
+        /// </summary>
+        public static Phone Start(string dataDir, Uri server, TextWriter output, Action<ApplicationConfig> configure = null)
         {
             Directory.CreateDirectory(dataDir);
             // The app's private folder (LocalApplicationData, where its database lives) is the data folder.
@@ -46,6 +49,7 @@ namespace PhoneHost
                     {
                         config.CompanyLookupAddress = OnServer(config.CompanyLookupAddress, server);
                         config.BrandingLookupAddress = OnServer(config.BrandingLookupAddress, server);
+                        configure?.Invoke(config);
                     }
                 };
                 phone.Web.HeadersOf = view => (view as EnhancedWebView)?.CustomHeaders;

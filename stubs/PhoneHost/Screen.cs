@@ -115,6 +115,13 @@ namespace PhoneHost
                     return;
                 case ItemsView items:
                     DrawItems(items, depth);
+                    // A footer view follows the items, bound to the list's own context.
+                    if ((items as StructuredItemsView)?.Footer is View footer)
+                    {
+                        if (footer.Parent == null)
+                            items.AddLogicalChild(footer);
+                        Walk(footer, depth);
+                    }
                     return;
                 case RadioButton radio:
                     // The radio's mark goes before the first line of what it shows.
@@ -140,6 +147,11 @@ namespace PhoneHost
                     Add(depth, $"[time {time.Time:hh\\:mm}]", time).Type =
                         value => ((IElementController)time).SetValueFromRenderer(SfTimePicker.TimeProperty, TimeSpan.Parse(value));
                     return;
+                case RefreshView refresh:
+                    // A pull on the content starts the refresh, as the platform's swipe does; the content follows.
+                    Add(depth, refresh.IsRefreshing ? "(refreshing)" : "[pull to refresh]", refresh, refresh.IsEnabled && !refresh.IsRefreshing
+                        ? () => ((IElementController)refresh).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true) : (Action)null);
+                    break;
                 case View view when TouchOf(view) != null:
                     // The lines inside take the tap themselves; a view with none inside gets one line.
                     var start = _lines.Count;
@@ -171,12 +183,32 @@ namespace PhoneHost
                 var cell = cells[i];
                 var index = i;
                 var start = _lines.Count;
-                if (cell is TextCell textCell)
-                    Add(depth + 1, textCell.Text + (string.IsNullOrEmpty(textCell.Detail) ? "" : " / " + textCell.Detail), cell);
-                else if (cell is ViewCell { View: { } content })
-                    Walk(content, depth + 1);
-                Item(start, depth, cell, list.IsEnabled ? () => list.NotifyRowTapped(index, cell) : (Action)null);
+                DrawCell(cell, depth);
+                if (!list.IsGroupingEnabled)
+                {
+                    Item(start, depth, cell, list.IsEnabled ? () => list.NotifyRowTapped(index, cell) : (Action)null);
+                    continue;
+                }
+
+                // A grouped list's cells are the group headers; the group's rows follow each header.
+                var rows = cells.GetGroup(i);
+                for (var j = 0; j < rows.Count; j++)
+                {
+                    var row = rows[j];
+                    var inGroup = j;
+                    start = _lines.Count;
+                    DrawCell(row, depth + 1);
+                    Item(start, depth + 1, row, list.IsEnabled ? () => list.NotifyRowTapped(index, inGroup, row) : (Action)null);
+                }
             }
+        }
+
+        void DrawCell(Cell cell, int depth)
+        {
+            if (cell is TextCell textCell)
+                Add(depth + 1, textCell.Text + (string.IsNullOrEmpty(textCell.Detail) ? "" : " / " + textCell.Detail), cell);
+            else if (cell is ViewCell { View: { } content })
+                Walk(content, depth + 1);
         }
 
         void DrawItems(ItemsView items, int depth)

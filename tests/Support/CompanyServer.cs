@@ -18,6 +18,7 @@ namespace eBill.Tests.Support
     {
         readonly Process _process;
         readonly List<string> _log = new List<string>();
+        bool _stopped;
 
         public Uri Url { get; }
 
@@ -29,7 +30,7 @@ namespace eBill.Tests.Support
 
         public CompanyServer() : this(new string[0]) { }
 
-        /// <summary>A server started with options of ApiServer's command line: --Seed FILE, --MinAppVersion VERSION.</summary>
+        /// <summary>A server started with options of ApiServer's command line: --Seed FILE, --MinAppVersion VERSION, --TokenKey TEXT (--urls ADDRESS overrides the free port).</summary>
         public static CompanyServer With(params string[] options) => new CompanyServer(options);
 
         CompanyServer(string[] options)
@@ -38,6 +39,9 @@ namespace eBill.Tests.Support
             var bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             var root = bin.Parent.Parent.Parent.Parent.FullName;
             var dll = Path.Combine(root, "stubs", "ApiServer", "bin", bin.Parent.Name, bin.Name, "ApiServer.dll");
+            // A build kept apart (EBILL_ARTIFACTS) puts it beside this one: <artifacts>/bin/ApiServer/<configuration>.
+            if (!File.Exists(dll))
+                dll = Path.Combine(bin.Parent.Parent.FullName, "ApiServer", bin.Name, "ApiServer.dll");
 
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetDirectoryName(dll) };
             foreach (var argument in new[] { dll, "--urls", "http://127.0.0.1:0" }.Concat(options))
@@ -70,8 +74,12 @@ namespace eBill.Tests.Support
             Url = listening.Task.Result;
         }
 
+        /// <summary>Stops the server; a test that stops it early (the server down) may dispose it again.</summary>
         public void Dispose()
         {
+            if (_stopped)
+                return;
+            _stopped = true;
             if (!_process.HasExited)
                 _process.Kill(true);
             _process.WaitForExit();

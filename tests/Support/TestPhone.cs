@@ -6,6 +6,7 @@ using System.Threading;
 using eBill.Forms.Dashboard;
 using eBill.Forms.LocateCompany;
 using eBill.Forms.Login;
+using eBill.ViewModels.Utilities;
 using Flurl.Http;
 using PhoneHost;
 using Xamarin.Forms;
@@ -21,23 +22,26 @@ namespace eBill.Tests.Support
     {
         readonly Uri _server;
         readonly TextWriter _output;
+        readonly Action<ApplicationConfig> _configure;
 
         public Phone Phone { get; private set; }
         public string DataDir { get; }
 
-        public TestPhone(CompanyServer server, TextWriter output = null)
+        /// <param name="configure">Sets more of the app's configuration (its ID), as the host's build would.</param>
+        public TestPhone(CompanyServer server, TextWriter output = null, Action<ApplicationConfig> configure = null)
         {
             _server = server.Url;
             _output = output;
+            _configure = configure;
             DataDir = Path.Combine(Path.GetTempPath(), "ebill-job-" + Guid.NewGuid().ToString("N"));
-            Phone = global::PhoneHost.Host.Start(DataDir, _server, _output);
+            Phone = global::PhoneHost.Host.Start(DataDir, _server, _output, _configure);
         }
 
         /// <summary>The user closes the app and opens it again: the same data folder, a new App.</summary>
         public void Restart()
         {
             Phone.Quit();
-            Phone = global::PhoneHost.Host.Start(DataDir, _server, _output);
+            Phone = global::PhoneHost.Host.Start(DataDir, _server, _output, _configure);
         }
 
         /// <summary>A typed command (show, tap N, type N TEXT, pick N ITEM, back, menu, answer BUTTON...); returns the screen it leads to.</summary>

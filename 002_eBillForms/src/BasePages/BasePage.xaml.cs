@@ -44,6 +44,10 @@ namespace eBill.Forms.BasePages
             // Drop the previous context's subscription first, so toolbar items are never assigned
             // a stale context.
             _toolbarChanged?.Dispose();
+            // Items the new context hides leave ToolbarItems here, before the page goes through
+            // ToolbarItems to hand each the context.
+            foreach (var item in ToolbarCollection)
+                SetInheritedBindingContext(item, BindingContext);
             base.OnBindingContextChanged();
             // Runs only when the collection changes. When the context is a BaseReduxVM, the
             // subscription is disposed along with it.

@@ -42,11 +42,14 @@ namespace eBill.Forms.Controls
 			{
 				// Either the selection or the account list changing rebuilds the radio buttons.
 				// CombineLatest waits until both have produced a value. The subscription is
-				// disposed with the view model, not with this control.
+				// disposed with the view model, not with this control. The store publishes on
+				// whichever thread dispatched, so the rows are dropped on the main thread, never
+				// while it is adding rows.
 				ViewModel.SelectedAccount
 				.CombineLatest(
 					ViewModel.Accounts,
 					(a, _) => a)
+				.ObserveOnUIDispatcher()
 				.Subscribe(_ =>
 				{
 					RecreateRadioGroup();
@@ -67,10 +70,11 @@ namespace eBill.Forms.Controls
 			AccountCollection.Children.Clear();
 			if (ViewModel?.Accounts?.Value.Count > 0)
 			{
-				// The rows are built on the main thread because the subscription may fire on
-				// another thread. A rebuild queued this way runs after the Clear above.
+				// The rows are built in a later turn of the main thread. Each queued rebuild clears the rows again, so rebuilds queued
+				// together leave one set of rows.
 				Device.BeginInvokeOnMainThread(() =>
 				{
+					AccountCollection.Children.Clear();
 					foreach (var _account in ViewModel.Accounts.Value)
 					{
 						var _grid = new Grid { HeightRequest = 40 };

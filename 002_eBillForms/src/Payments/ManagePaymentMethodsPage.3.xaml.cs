@@ -58,6 +58,7 @@ namespace eBill.Forms.Payments
 				// ManagePaymentMethodsViewModel context; the card's own context has no such
 				// command.
 				deleteLabel.SetBinding(TouchEffect.CommandProperty, new Binding("RemovePaymentMethodCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ManagePaymentMethodsViewModel))));
+				deleteLabel.SetBinding(TouchEffect.CommandParameterProperty, new Binding("."));
 				deleteLabel.Style = (Style)FindResource("DeleteLabelStyle");
 				grid.Children.Add(deleteLabel);
 
@@ -65,6 +66,7 @@ namespace eBill.Forms.Payments
 				Grid.SetRow(editLabel, 1);
 				Grid.SetColumn(editLabel, (int)FindResource("ButtonColumn"));
 				editLabel.SetBinding(TouchEffect.CommandProperty, new Binding("UpdatePaymentMethodCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ManagePaymentMethodsViewModel))));
+				editLabel.SetBinding(TouchEffect.CommandParameterProperty, new Binding("."));
 				editLabel.Style = (Style)FindResource("LabelButtonStyle");
 				editLabel.SetDynamicResource(Label.TextProperty, "fas-Edit");
 				// The edit action shows only when the item's CanUpdate and the page's

@@ -62,7 +62,7 @@ namespace eBill.ViewModels.LocateCompany
       IsLoadingCompanies =
         Store
           .Project(i => i.LoginState.IsLoadingCompanies)
-          .ToReadOnlyReactiveProperty(mode: ReactivePropertyMode.DistinctUntilChanged)
+          .ToReadOnlyReactiveProperty(mode: ReactivePropertyMode.DistinctUntilChanged | ReactivePropertyMode.RaiseLatestValueOnSubscribe)
           .AddTo(Disposables);
 
       LoadCompaniesCommand =

@@ -319,8 +319,10 @@ namespace eBill.ViewModels.PasswordRecovery
                         });
 
                     // Pushing the status runs ClearForm through RecoveryProgress, which wipes the
-                    // input of the step just left.
-                    RecoveryProgressSubject.OnNext(status);
+                    // input of the step just left. The last step closes the popup, whose view model
+                    // may be disposed by the time the request returns here.
+                    if (!RecoveryProgressSubject.IsDisposed)
+                        RecoveryProgressSubject.OnNext(status);
                 });
         }
 

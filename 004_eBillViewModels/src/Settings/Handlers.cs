@@ -1,6 +1,7 @@
 using eBill.ViewModels.Initialization;
 using eBill.ViewModels.ReduxStates;
 using eBill.ViewModels.Utilities;
+using RaltaTix.Functional;
 using RaltaTix.Redux;
 using System.Reactive.Linq;
 
@@ -30,6 +31,15 @@ namespace eBill.ViewModels.Settings
             {
                 Theme = theme;
             }
+        }
+
+        /// <summary>
+        /// Keeps the chosen name as the override the settings screen shows.
+        /// </summary>
+        public class Handler : IMsgHandler<Msg, AppState>
+        {
+            public AppState Handle(AppState current, Msg msg) =>
+                current.With(i => i.AppConfigurationState.OverriddenTheme, msg.Theme);
         }
     }
 }

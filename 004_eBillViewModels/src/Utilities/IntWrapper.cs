@@ -13,5 +13,10 @@ namespace eBill.ViewModels.Utilities
         }
 
         public override string ToString() => Value.ToString();
+
+        // A picker finds the selected number among its items by value, not by instance.
+        public override bool Equals(object obj) => obj is IntWrapper other && other.GetType() == GetType() && other.Value == Value;
+
+        public override int GetHashCode() => Value;
     }
 }
