@@ -17,4 +17,7 @@ public class ContactAddress
     public string StateAbbreviation { get; set; }
 
     public string PostalCode { get; set; }
+
+    // Xamarin.Forms' radio group (ChooseContactAddressPopup) tells values apart by their text.
+    public override string ToString() => $"{AddressLine1}, {AddressLine2}, {City}, {StateAbbreviation} {PostalCode}";
 }
