@@ -70,7 +70,11 @@ namespace PhoneHost
                 phone.App.PropertyChanged += (sender, e) =>
                 {
                     if (e.PropertyName == nameof(Application.MainPage))
+                    {
+                        // A phone's platform takes a new main page at once, so an alert sent to it is shown.
+                        Enable(Contained(phone.App.MainPage));
                         phone.Record();
+                    }
                 };
                 phone.App.SendStart();
             });
@@ -160,6 +164,16 @@ namespace PhoneHost
             }
         }
 
+        static void Enable(IEnumerable<Page> pages)
+        {
+            foreach (var page in pages.ToList())
+            {
+                page.IsPlatformEnabled = true;
+                foreach (var element in page.Descendants().OfType<VisualElement>())
+                    element.IsPlatformEnabled = true;
+            }
+        }
+
         /// <summary>The pages a phone has on screen: the top-level page with the pages it contains, and the popups.</summary>
         static IEnumerable<Page> Contained(Page page)
         {
@@ -182,12 +196,7 @@ namespace PhoneHost
                     return;
                 var roots = new[] { TopLevel() }.Concat(PopupNavigation.Instance.PopupStack).Where(p => p != null).ToList();
                 var shown = roots.SelectMany(Contained).ToList();
-                foreach (var page in shown)
-                {
-                    page.IsPlatformEnabled = true;
-                    foreach (var element in page.Descendants().OfType<VisualElement>())
-                        element.IsPlatformEnabled = true;
-                }
+                Enable(shown);
 
                 foreach (var root in roots)
                     Lay(root);
