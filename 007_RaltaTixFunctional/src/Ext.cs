@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace RaltaTix.Functional
 {
-    internal static class Ext
+    public static class Ext
     {
         /// <summary>
         /// Example: List&lt;int&gt; prints as "System.Collections.Generic.List`1[System.Int32]".

@@ -1,6 +1,7 @@
 namespace eBill.ViewModels.Logging
 {
     using Extensions;
+    using RaltaTix.Functional;
     using RaltaTix.Redux;
     using MediatR;
     using static Logging.LoggingExtensionMethods;

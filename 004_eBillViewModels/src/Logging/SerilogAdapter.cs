@@ -2,6 +2,7 @@ namespace eBill.ViewModels.Logging
 {
     using global::Serilog;
     using Extensions;
+    using RaltaTix.Functional;
     using System;
     using System.Diagnostics.CodeAnalysis;
 
