@@ -29,28 +29,13 @@ namespace eBill.Tests.Jobs
 
         public AccountOverviewTests(CompanyServer server) => _server = server;
 
-        static TestPhone SignIn(CompanyServer server, TextWriter output = null)
-        {
-            var phone = new TestPhone(server, output);
-            phone.ChooseAcme();
-            phone.SignIn();
-            return phone;
-        }
-
         /// <summary>The flyout's account list: picks the account, then closes the menu.</summary>
         static void SwitchTo(TestPhone phone, string account)
         {
-            phone.Run("menu");
-            phone.Tap("Jane Doe");
+            phone.Open("Jane Doe");
             phone.Tap("( ) " + account);
             phone.LineOf(account + " >");
             phone.Run("back");
-        }
-
-        static void ShowDashboard(TestPhone phone)
-        {
-            phone.Run("menu");
-            phone.Tap("Dashboard");
         }
 
         /// <summary>A call to the company's server as Jane Doe's own login, outside the phone.</summary>
@@ -68,7 +53,7 @@ namespace eBill.Tests.Jobs
         public void The_dashboard_shows_the_account_at_a_glance_and_refresh_follows_the_server()
         {
             using var server = new CompanyServer();
-            using var phone = SignIn(server);
+            using var phone = TestPhone.SignedIn(server);
             phone.LineOf("Your AutoPay payment is drafted on the 15th.");
             phone.LineOf("A past-due balance of $20.00 is on this account.");
             phone.LineOf("Account: Ready");
@@ -88,7 +73,7 @@ namespace eBill.Tests.Jobs
         [Fact]
         public void The_prepaid_dashboard_lists_its_plans_and_the_dashboard_buttons_reach_their_pages()
         {
-            using var phone = SignIn(_server);
+            using var phone = TestPhone.SignedIn(_server);
             SwitchTo(phone, "Jane Doe - Prepaid Wireless");
             Assert.True(phone.LineOf("Unlimited talk and text for $35.00/mo") < phone.LineOf("Auto Renews: 02/01/2026"));
             Assert.True(phone.LineOf("5 GB data add-on for $10.00/mo") < phone.LineOf("Ends: 02/01/2026"));
@@ -99,16 +84,16 @@ namespace eBill.Tests.Jobs
 
             phone.Tap("[Manage payments]");
             phone.WaitFor<PrepaidManagementPage>();
-            ShowDashboard(phone);
+            phone.Open("Dashboard");
             phone.Tap("[Pay bill]");
             phone.WaitFor<BeginBillPayPage>();
-            ShowDashboard(phone);
+            phone.Open("Dashboard");
             phone.Tap("[Set up AutoPay]");
             phone.WaitFor<ManageAutoPayPage>();
-            ShowDashboard(phone);
+            phone.Open("Dashboard");
             phone.Tap("[Invoice preferences]");
             phone.WaitFor<InvoicePreferencesPage>();
-            ShowDashboard(phone);
+            phone.Open("Dashboard");
             phone.Tap("[Notices]");
             phone.WaitFor<NoticesPage>();
             Assert.Empty(phone.Phone.Crashes);
@@ -118,9 +103,8 @@ namespace eBill.Tests.Jobs
         public void Only_bills_with_an_online_version_are_listed_newest_first_and_one_opens_as_the_servers_pdf()
         {
             var said = new StringWriter();
-            using var phone = SignIn(_server, said);
-            phone.Run("menu");
-            phone.Tap("Invoices");
+            using var phone = TestPhone.SignedIn(_server, output: said);
+            phone.Open("Invoices");
             phone.WaitFor<InvoicesPage>();
             Assert.True(phone.LineOf("December 2025") < phone.LineOf("November 2025"));
             Assert.DoesNotContain("October 2025", phone.Phone.ScreenText);
@@ -132,8 +116,7 @@ namespace eBill.Tests.Jobs
             Assert.Contains($"-> opens {file} (application/pdf)", said.ToString());
             Assert.Equal(Call(_server, HttpMethod.Get, "v3/account/invoice/50102").Content.ReadAsByteArrayAsync().Result, File.ReadAllBytes(file));
 
-            phone.Run("menu");
-            phone.Tap("Jane Doe");
+            phone.Open("Jane Doe");
             Assert.Single(phone.Phone.ScreenText.Split('\n'), line => line.Contains("Jane Doe - Prepaid Wireless"));
             Assert.Empty(phone.Phone.Crashes);
         }
@@ -142,7 +125,7 @@ namespace eBill.Tests.Jobs
         public void Choosing_paperless_bills_shows_the_toast_and_the_server_and_the_dashboard_follow()
         {
             using var server = new CompanyServer();
-            using var phone = SignIn(server);
+            using var phone = TestPhone.SignedIn(server);
             phone.Tap("[Invoice preferences]");
             phone.WaitFor<InvoicePreferencesPage>();
             Assert.True(phone.LineOf("Paper bill only") < phone.LineOf("E-mail only (paperless)"));
@@ -154,7 +137,7 @@ namespace eBill.Tests.Jobs
             var account = JObject.Parse(Call(server, HttpMethod.Get, "v3/account").Content.ReadAsStringAsync().Result);
             Assert.Equal((int)InvoiceDeliveryMethod.WebOnly, (int)account["InvoiceDeliveryMethod"]);
 
-            ShowDashboard(phone);
+            phone.Open("Dashboard");
             phone.LineOf("Paperless invoices");
             Assert.Empty(phone.Phone.Crashes);
         }
@@ -163,7 +146,7 @@ namespace eBill.Tests.Jobs
         public void A_notice_is_downloaded_once_shown_and_marked_read_and_the_dashboard_mark_goes_off()
         {
             var said = new StringWriter();
-            using var phone = SignIn(_server, said);
+            using var phone = TestPhone.SignedIn(_server, output: said);
             var downloads = _server.Log.Count(line => line.Contains("GET /acme/files/notice.pdf"));
             phone.LineOf("New notices");
             phone.Tap("[Notices]");
@@ -175,12 +158,11 @@ namespace eBill.Tests.Jobs
             using (var db = new SQLiteConnection(Path.Combine(phone.DataDir, "eBillStandardDB.db3")))
                 Assert.Equal("Rate Notice", db.Table<NoticeWrapper>().Single().Label);
 
-            ShowDashboard(phone);
+            phone.Open("Dashboard");
             phone.LineOf("[Notices] (disabled)");
             Assert.DoesNotContain("New notices", phone.Phone.ScreenText);
 
-            phone.Run("menu");
-            phone.Tap("Notices");
+            phone.Open("Notices");
             phone.Tap("Rate Notice");
             Assert.Equal(2, said.ToString().Split($"-> opens {file}").Length - 1);
             Assert.Equal(downloads + 1, _server.Log.Count(line => line.Contains("GET /acme/files/notice.pdf")));
@@ -203,14 +185,14 @@ namespace eBill.Tests.Jobs
             }
 
             // The prepaid account may not change its preference: the server refuses and the app says so.
-            using var phone = SignIn(_server);
+            using var phone = TestPhone.SignedIn(_server);
             SwitchTo(phone, "Jane Doe - Prepaid Wireless");
             phone.Tap("[Invoice preferences]");
             phone.Tap("( ) Paper bill only");
             phone.Tap("[Save Changes]");
             Assert.Contains("-- alert: Request Failed: Failed to update invoice preference. Please try again.", phone.Run("show"));
             phone.Run("answer OK");
-            ShowDashboard(phone);
+            phone.Open("Dashboard");
             phone.LineOf("Paperless invoices");
         }
 

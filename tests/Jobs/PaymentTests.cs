@@ -13,26 +13,12 @@ namespace eBill.Tests.Jobs
     [Collection("Xamarin.Forms")]
     public class PaymentTests
     {
-        static TestPhone SignedIn(CompanyServer server)
-        {
-            var phone = new TestPhone(server);
-            phone.ChooseAcme();
-            phone.SignIn();
-            return phone;
-        }
-
-        static void Open(TestPhone phone, string menuItem)
-        {
-            phone.Run("menu");
-            phone.Tap(menuItem);
-        }
-
         [Fact]
         public void J8_a_customer_pays_a_typed_amount_after_accepting_the_terms()
         {
             using var server = new CompanyServer();
-            using var phone = SignedIn(server);
-            Open(phone, "Make a Payment");
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Make a Payment");
             phone.LineOf("Past Due: $20.00");
             phone.Tap("Pay another amount");
             phone.Pick("[pick: ]", "Visa **** 1111");
@@ -53,9 +39,9 @@ namespace eBill.Tests.Jobs
             Assert.Contains(server.Log, line => line.Contains("OneTime accepted for account 1001: 25.12 by Visa ending in 1111 (review snapshot"));
 
             phone.LineOf("Remaining Due: $59.38");
-            Open(phone, "Dashboard");
+            phone.Open("Dashboard");
             phone.LineOf("Current payment: $59.38");
-            Open(phone, "Payment History");
+            phone.Open("Payment History");
             Assert.Equal(phone.LineOf("- Pending") + 2, phone.LineOf("25.12"));
             Assert.Empty(phone.Phone.Crashes);
         }
@@ -64,8 +50,8 @@ namespace eBill.Tests.Jobs
         public void J9_a_customer_adds_a_card_and_a_bank_account_updates_the_card_and_deletes_a_method()
         {
             using var server = new CompanyServer();
-            using var phone = SignedIn(server);
-            Open(phone, "Make a Payment");
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Make a Payment");
             phone.Tap("[Manage Payment Methods]");
             phone.WaitFor<ManagePaymentMethodsPage>();
 
@@ -120,8 +106,8 @@ namespace eBill.Tests.Jobs
         public void J10_a_customer_moves_autopay_to_the_bank_account_and_turns_it_off()
         {
             using var server = new CompanyServer();
-            using var phone = SignedIn(server);
-            Open(phone, "Auto Pay");
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Auto Pay");
             phone.LineOf("[pick: 15] (1 | 5 | 10 | 15 | 20 | 25)");
             phone.Tap("[Use For Auto Pay]");
             phone.LineOf("You are already enrolled in Auto Pay with this information.");
@@ -149,9 +135,8 @@ namespace eBill.Tests.Jobs
         public void J11_a_prepaid_customer_changes_the_auto_renew_method()
         {
             using var server = new CompanyServer();
-            using var phone = SignedIn(server);
-            phone.Run("menu");
-            phone.Tap("Jane Doe");
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Jane Doe");
             phone.Tap("Jane Doe - Prepaid Wireless");
             phone.Tap("Prepaid Management");
             Assert.Equal(phone.LineOf("Current Auto Renew Method:") + 1, phone.LineOf("Discover **** 1117"));
@@ -170,8 +155,8 @@ namespace eBill.Tests.Jobs
         public void J14_payment_history_lists_past_payments_and_filters_them()
         {
             using var server = new CompanyServer();
-            using var phone = SignedIn(server);
-            Open(phone, "Payment History");
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Payment History");
             phone.LineOf("November 14, 2025");
             phone.LineOf("Check");
             phone.Run($"type {phone.LineOf("[Filter...: _]")} visa");
@@ -184,8 +169,8 @@ namespace eBill.Tests.Jobs
         public void J15_deposits_are_listed_and_refreshed()
         {
             using var server = new CompanyServer();
-            using var phone = SignedIn(server);
-            Open(phone, "Deposits");
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Deposits");
             phone.LineOf("Equipment deposit (router)");
             Thread.Sleep(500);
             var loads = Loads(server);
@@ -217,8 +202,8 @@ namespace eBill.Tests.Jobs
         public void Company_rules_keep_expired_cards_out_of_payments_and_the_autopay_method_saved()
         {
             using var server = StrictCompany();
-            using var phone = SignedIn(server);
-            Open(phone, "Make a Payment");
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Make a Payment");
             phone.LineOf("(Checking **** 6789 | Visa **** 1111)");
             Assert.DoesNotContain("0005", phone.Phone.ScreenText);
 
@@ -229,7 +214,7 @@ namespace eBill.Tests.Jobs
             phone.Tap("[OK]");
             Assert.DoesNotContain(server.Log, line => line.Contains("DELETE"));
 
-            Open(phone, "Auto Pay");
+            phone.Open("Auto Pay");
             phone.LineOf("[Use For Auto Pay]");
             Assert.DoesNotContain("[Disable Auto Pay]", phone.Phone.ScreenText);
         }

@@ -102,7 +102,7 @@ namespace eBill.Tests.Jobs
             // Opened again, the page shows what the server now holds.
             phone.Restart();
             phone.WaitFor<DashboardPage>();
-            Open(phone, "Email and Username");
+            phone.Open("Email and Username");
             phone.LineOf("[jane.doe@example.org_]");
             phone.LineOf("jane.home@example.com");
             Assert.Empty(phone.Phone.Crashes);
@@ -129,8 +129,7 @@ namespace eBill.Tests.Jobs
             phone.Tap("[Change Security Question]");
             phone.LineOf("Security question updated.");
 
-            phone.Run("menu");
-            phone.Tap("Sign Out");
+            phone.Open("Sign Out");
             phone.WaitFor<LoginPage>();
             phone.Type("Username", "john.doe");
             phone.Type("Password", "Password2");
@@ -239,7 +238,7 @@ namespace eBill.Tests.Jobs
             Assert.Contains("That e-mail address is used by another login.", WaitAlert(phone));
             phone.Run("answer OK");
 
-            Open(phone, "Password and Security");
+            phone.Open("Password and Security");
             phone.Type("Current Password", "Wrong1234");
             phone.Type("New Password", "password");
             phone.LineOf("At least 8 characters, including a digit.");
@@ -255,17 +254,9 @@ namespace eBill.Tests.Jobs
 
         TestPhone SignedIn(string username, string password, string menuItem)
         {
-            var phone = new TestPhone(_server);
-            phone.ChooseAcme();
-            phone.SignIn(username, password);
-            Open(phone, menuItem);
+            var phone = TestPhone.SignedIn(_server, username, password);
+            phone.Open(menuItem);
             return phone;
-        }
-
-        static void Open(TestPhone phone, string menuItem)
-        {
-            phone.Run("menu");
-            phone.Tap(menuItem);
         }
 
         static void Forced(TestPhone phone, string username, string password)

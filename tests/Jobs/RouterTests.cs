@@ -23,11 +23,8 @@ namespace eBill.Tests.Jobs
         /// <summary>Jane signs in and opens My Router from the menu.</summary>
         TestPhone OpenRouter()
         {
-            var phone = new TestPhone(_server);
-            phone.ChooseAcme();
-            phone.SignIn();
-            phone.Run("menu");
-            phone.Tap("My Router");
+            var phone = TestPhone.SignedIn(_server);
+            phone.Open("My Router");
             phone.WaitFor<MyRouterPage>();
             phone.LineOf("View Connected Devices");
             return phone;

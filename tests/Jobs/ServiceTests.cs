@@ -21,11 +21,8 @@ namespace eBill.Tests.Jobs
         /// <summary>Signs in as Jane Doe and opens the flyout's menu item.</summary>
         TestPhone Open(string menuItem, TextWriter output = null)
         {
-            var phone = new TestPhone(_server, output);
-            phone.ChooseAcme();
-            phone.SignIn();
-            phone.Run("menu");
-            phone.Tap(menuItem);
+            var phone = TestPhone.SignedIn(_server, output: output);
+            phone.Open(menuItem);
             return phone;
         }
 

@@ -26,7 +26,7 @@ namespace eBill.Tests.Jobs
         [Fact]
         public void The_settings_page_shows_the_version_and_themes_and_a_chosen_theme_is_applied_and_kept_after_a_restart()
         {
-            using var phone = SignedIn(_server);
+            using var phone = TestPhone.SignedIn(_server);
             OpenSettings(phone);
             phone.LineOf("Version 1.0.0");
             phone.Pick("(Light | Dark | System)", "Dark");
@@ -44,7 +44,7 @@ namespace eBill.Tests.Jobs
         public void Check_for_updates_opens_the_store_address()
         {
             var said = new StringWriter();
-            using var phone = SignedIn(_server, said);
+            using var phone = TestPhone.SignedIn(_server, output: said);
             OpenSettings(phone);
             phone.Tap("[Check for Updates]");
             Assert.Contains("-> opens " + StoreAddress, said.ToString());
@@ -54,7 +54,7 @@ namespace eBill.Tests.Jobs
         public void The_licences_page_lists_the_packages_and_opens_a_licence_text()
         {
             var said = new StringWriter();
-            using var phone = SignedIn(_server, said);
+            using var phone = TestPhone.SignedIn(_server, output: said);
             OpenSettings(phone);
             phone.Tap("[Licenses]");
             phone.WaitFor<LicensingPage>();
@@ -92,9 +92,8 @@ namespace eBill.Tests.Jobs
         public void A_company_link_in_the_flyout_opens_after_the_confirm()
         {
             var said = new StringWriter();
-            using var phone = SignedIn(_server, said);
-            phone.Run("menu");
-            phone.Tap("Outage Map");
+            using var phone = TestPhone.SignedIn(_server, output: said);
+            phone.Open("Outage Map");
             phone.LineOf($"Would you like to leave the app and go the webpage {_server.Url}acme/outages?");
             phone.Tap("[OPEN]");
             Assert.Contains($"-> opens {_server.Url}acme/outages", said.ToString());
@@ -105,11 +104,10 @@ namespace eBill.Tests.Jobs
         [Fact]
         public void A_chosen_theme_stays_when_settings_open_again_and_System_follows_the_phones_theme()
         {
-            using var phone = SignedIn(_server);
+            using var phone = TestPhone.SignedIn(_server);
             OpenSettings(phone);
             phone.Pick("(Light | Dark | System)", "Dark");
-            phone.Run("menu");
-            phone.Tap("Dashboard");
+            phone.Open("Dashboard");
             OpenSettings(phone);
             phone.LineOf("[pick: Dark] (Light | Dark | System)");
             AssertPrimaryColour(phone, AcmeDarkPrimary);
@@ -124,7 +122,7 @@ namespace eBill.Tests.Jobs
         public void A_saved_login_goes_straight_to_the_update_page_once_the_server_wants_a_newer_app()
         {
             using var server = CompanyServer.With();
-            using var phone = SignedIn(server);
+            using var phone = TestPhone.SignedIn(server);
             server.Dispose();
             using var newer = CompanyServer.With("--MinAppVersion", "99.0", "--urls", server.Url.GetLeftPart(UriPartial.Authority));
 
@@ -137,7 +135,7 @@ namespace eBill.Tests.Jobs
         public void Company_links_are_listed_by_their_order_Stay_opens_nothing_and_a_link_without_a_scheme_opens_over_https()
         {
             var said = new StringWriter();
-            using var phone = SignedIn(_server, said);
+            using var phone = TestPhone.SignedIn(_server, output: said);
             phone.Run("menu");
             Assert.True(phone.LineOf("Contact Us") < phone.LineOf("Outage Map"));
 
@@ -149,18 +147,9 @@ namespace eBill.Tests.Jobs
             Assert.Contains("-> opens https://acme.example/contact", said.ToString());
         }
 
-        static TestPhone SignedIn(CompanyServer server, TextWriter output = null)
-        {
-            var phone = new TestPhone(server, output);
-            phone.ChooseAcme();
-            phone.SignIn();
-            return phone;
-        }
-
         static void OpenSettings(TestPhone phone)
         {
-            phone.Run("menu");
-            phone.Tap("Application Settings");
+            phone.Open("Application Settings");
             phone.WaitFor<ApplicationSettingsPage>();
         }
 

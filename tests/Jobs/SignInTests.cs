@@ -42,15 +42,12 @@ namespace eBill.Tests.Jobs
         [Fact]
         public void A_saved_login_opens_the_dashboard_after_a_restart_and_sign_out_returns_to_login_before_the_company_search()
         {
-            using var phone = new TestPhone(_server);
-            phone.ChooseAcme();
-            phone.SignIn("john.doe", "Password2");
+            using var phone = TestPhone.SignedIn(_server, "john.doe", "Password2");
             Assert.Contains("\"ApiUrl\": \"" + _server.Url + "acme\"", File.ReadAllText(Path.Combine(phone.DataDir, "secure-storage.json")));
 
             phone.Restart();
             phone.WaitFor<DashboardPage>();
-            phone.Run("menu");
-            phone.Tap("Sign Out");
+            phone.Open("Sign Out");
             phone.WaitFor<LoginPage>();
             phone.Run("back");
             phone.WaitFor<LocateCompanyPage>();
@@ -61,9 +58,7 @@ namespace eBill.Tests.Jobs
         public void After_the_server_rejects_the_token_the_password_signs_the_user_back_in()
         {
             using var server = CompanyServer.With();
-            using var phone = new TestPhone(server);
-            phone.ChooseAcme();
-            phone.SignIn("john.doe", "Password2");
+            using var phone = TestPhone.SignedIn(server, "john.doe", "Password2");
             using var restarted = Restart(server);
 
             phone.Tap("[Refresh]");
@@ -79,9 +74,7 @@ namespace eBill.Tests.Jobs
         public void After_a_start_with_the_server_down_Reload_goes_on_to_the_dashboard_and_Reset_to_the_company_search()
         {
             using var server = CompanyServer.With("--TokenKey", "J0");
-            using var phone = new TestPhone(server);
-            phone.ChooseAcme();
-            phone.SignIn();
+            using var phone = TestPhone.SignedIn(server);
             server.Dispose();
 
             phone.Restart();
@@ -104,19 +97,15 @@ namespace eBill.Tests.Jobs
         [Fact]
         public void The_account_picker_switches_accounts_and_Add_Account_links_another()
         {
-            using var phone = new TestPhone(_server);
-            phone.ChooseAcme();
-            phone.SignIn();
-            phone.Run("menu");
-            phone.Tap("Jane Doe");
+            using var phone = TestPhone.SignedIn(_server);
+            phone.Open("Jane Doe");
             phone.Tap("Jane Doe - Prepaid Wireless");
             phone.LineOf("Jane Doe - Prepaid Wireless >");
             phone.Run("menu");
             phone.LineOf("[Manage payments]");
             Assert.Equal(1002, App.Store.State.FirstAsync().Wait().UserInfoState.CurrentAccountId);
 
-            phone.Run("menu");
-            phone.Tap("Jane Doe - Prepaid Wireless >");
+            phone.Open("Jane Doe - Prepaid Wireless >");
             phone.Tap("Add Account");
             phone.Run("menu");
             phone.WaitFor<RegisterAccountPage>();
@@ -169,9 +158,7 @@ namespace eBill.Tests.Jobs
         public void On_the_reauthentication_page_a_wrong_password_shows_an_alert_and_Sign_Out_returns_to_login()
         {
             using var server = CompanyServer.With();
-            using var phone = new TestPhone(server);
-            phone.ChooseAcme();
-            phone.SignIn();
+            using var phone = TestPhone.SignedIn(server);
             using var restarted = Restart(server);
             phone.Tap("[Refresh]");
             phone.WaitFor<ReauthenticationPage>();
@@ -187,11 +174,8 @@ namespace eBill.Tests.Jobs
         [Fact]
         public void Add_Account_with_an_amount_that_does_not_match_shows_an_alert_and_links_nothing()
         {
-            using var phone = new TestPhone(_server);
-            phone.ChooseAcme();
-            phone.SignIn("john.doe", "Password2");
-            phone.Run("menu");
-            phone.Tap("Jane Doe");
+            using var phone = TestPhone.SignedIn(_server, "john.doe", "Password2");
+            phone.Open("Jane Doe");
             phone.Tap("Add Account");
             phone.Run("menu");
             phone.Type("Invoice Number", "50301");

@@ -94,6 +94,22 @@ namespace eBill.Tests.Support
             return WaitFor<DashboardPage>();
         }
 
+        /// <summary>A new phone on which the user has chosen Acme and signed in.</summary>
+        public static TestPhone SignedIn(CompanyServer server, string username = "jane.doe", string password = "Password1", TextWriter output = null)
+        {
+            var phone = new TestPhone(server, output);
+            phone.ChooseAcme();
+            phone.SignIn(username, password);
+            return phone;
+        }
+
+        /// <summary>Opens the flyout menu and taps the item.</summary>
+        public string Open(string menuItem)
+        {
+            Run("menu");
+            return Tap(menuItem);
+        }
+
         /// <summary>The app is closed; what it set process-wide goes with it, as with a phone's process.</summary>
         public void Dispose()
         {
