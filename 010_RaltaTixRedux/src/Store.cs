@@ -161,7 +161,9 @@ namespace RaltaTix.Redux
             return (msg, current) => next((TMsg)msg, current);
         }
 
-        public IObservable<TResult> Project<TResult>(Func<TState, TResult> projection) => State.Select(projection);
+        /// <summary> The projected value, each time it changes. </summary>
+        public IObservable<TResult> Project<TResult>(Func<TState, TResult> projection) =>
+            State.Select(projection).DistinctUntilChanged();
 
         public IObservable<IMsg> MsgsOfTypes(params Type[] types) => Msgs.Where(msg => types.Contains(msg.GetType()));
     }

@@ -127,6 +127,20 @@ namespace eBill.Tests.Redux
         }
 
         [Fact]
+        public void ProjectionEmitsOnlyWhenItsValueChanges()
+        {
+            var store = Start(new AddReducer(), null);
+            var lengths = new List<int>();
+            store.Project(s => s.Length).Subscribe(lengths.Add);
+
+            store.Dispatch(new Add(""));
+            Assert.Equal(new[] { 0 }, lengths);
+
+            store.Dispatch(new Add("b"));
+            Assert.Equal(new[] { 0, 1 }, lengths);
+        }
+
+        [Fact]
         public void FaultingRxHandlerIsReportedAndResubscribed()
         {
             var rx = new RxHandler
