@@ -1,5 +1,5 @@
 // Stands in for the Android WebView renderer and the script bridge of the app's web views: loads a
-// view's address with the view's own headers and reports Navigating/Navigated, shows the page's
+// view's address with the view's own headers (again when they change) and reports Navigating/Navigated, shows the page's
 // form fields (a page without a form: its text), posts a form, and hands the callback the response
 // names ({"method":.., "parameters":..}, the JSON body or a JSON script element that the page's
 // script sends) to the bridge, as the page's script would.
@@ -32,6 +32,7 @@ namespace PhoneHost
         sealed class Shown
         {
             public WebViewSource Source;
+            public IDictionary<string, string> Headers;
             public string Url;
             public string Status = "";
             public HtmlDocument Page;
@@ -44,7 +45,7 @@ namespace PhoneHost
                 ((IWebViewController)v).ReloadRequested += (sender, e) => Load(v);
                 return new Shown();
             });
-            if (shown.Source != view.Source)
+            if (shown.Source != view.Source || shown.Headers != HeadersOf(view))
                 Load(view);
 
             var title = shown.Page?.DocumentNode.SelectSingleNode("//title")?.InnerText.Trim();
@@ -60,6 +61,7 @@ namespace PhoneHost
         {
             var shown = _shown.GetOrCreateValue(view);
             var source = shown.Source = view.Source;
+            shown.Headers = HeadersOf(view);
             shown.Page = null;
             if (source is HtmlWebViewSource html)
             {

@@ -27,14 +27,30 @@ namespace eBill.Tests.Jobs
         }
 
         [Fact]
-        public void The_usage_page_shows_the_accounts_usage_summary_from_the_server()
+        public void The_usage_page_shows_the_accounts_usage_summary_from_the_server_and_follows_an_account_switch()
         {
-            using var phone = Open("Usage");
+            using var server = new CompanyServer();
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Usage");
             phone.WaitFor<UsagePage>();
-            phone.LineOf($"[web {_server.Url}acme/api/v2/usage/summary] loaded - Usage summary");
-            phone.LineOf("Jane Doe · account");
+            phone.LineOf($"[web {server.Url}acme/api/v2/usage/summary] loaded - Usage summary");
+            phone.LineOf("Jane Doe · account 100-1001");
             phone.LineOf("(555) 123-4567 | Long distance minutes | 132 min | 6.60");
-            Assert.Contains(_server.Log, line => line.Contains("GET /acme/api/v2/usage/summary -> 200"));
+
+            // An account linked and switched to gives a new token: the page loads again with it.
+            phone.Open("Jane Doe");
+            phone.Tap("Add Account");
+            phone.Run("menu");
+            phone.Type("Invoice Number", "50301");
+            phone.Type("Amount Due", "42.17");
+            phone.Tap("[Continue]");
+            phone.WaitFor<UsagePage>();
+            phone.Open("Jane Doe");
+            phone.Tap("( ) Pat Lee");
+            phone.LineOf("Pat Lee >");
+            phone.Run("back");
+            phone.LineOf("Pat Lee · account 100-1003");
+            phone.LineOf("(555) 333-0101 | Local calls | 48 calls | 0.00");
         }
 
         [Fact]
