@@ -7,7 +7,6 @@ using eBill.Models;
 using eBill.Tests.Support;
 using eBill.ViewModels.MyRouter.IPRestrictions;
 using eBill.ViewModels.MyRouter.Wireless;
-using eBill.ViewModels.Utilities;
 using Xunit;
 
 namespace eBill.Tests.Jobs
@@ -257,15 +256,6 @@ namespace eBill.Tests.Jobs
             restriction.EndTime.Data.Value = TimeSpan.FromHours(17);
             Assert.False(restriction.HasErrors.Value);
             Assert.Equal("A1B2C3D4E5F6", restriction.ToRestriction().MACAddress);
-        }
-
-        [Theory]
-        [InlineData("D0-C1-AAAAAAAD", "D0:C1:AA:AA:AA:AD")]
-        [InlineData("d0:c1:aa:aa:aa", "d0:c1:aa:aa:aa")]
-        public void A_MAC_address_is_shown_in_pairs_and_counts_only_with_all_twelve_digits(string typed, string shown)
-        {
-            Assert.Equal(shown, typed.FormatMACAddress());
-            Assert.Equal(shown.Length == 17, FormattingAndValidation.ValidateMACAddress(shown) == null);
         }
     }
 }

@@ -35,8 +35,6 @@ namespace eBill.Tests.Support
         /// <summary> Runs code on the UI thread, where pages and view models live, and waits for it. </summary>
         public static void OnUi(Action action) => Platform.Current.Invoke(action);
 
-        public static T OnUi<T>(Func<T> function) => Platform.Current.Invoke(function);
-
         /// <summary> Waits until nothing is queued or running on the UI thread. </summary>
         public static void WaitIdle()
         {
