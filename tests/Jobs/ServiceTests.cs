@@ -38,12 +38,7 @@ namespace eBill.Tests.Jobs
             phone.LineOf("(555) 123-4567 | Long distance minutes | 132 min | 6.60");
 
             // An account linked and switched to gives a new token: the page loads again with it.
-            phone.Open("Jane Doe");
-            phone.Tap("Add Account");
-            phone.Run("menu");
-            phone.Type("Invoice Number", "50301");
-            phone.Type("Amount Due", "42.17");
-            phone.Tap("[Continue]");
+            phone.AddAccount("Jane Doe", "50301", "42.17");
             phone.WaitFor<UsagePage>();
             phone.Open("Jane Doe");
             phone.Tap("( ) Pat Lee");

@@ -105,13 +105,7 @@ namespace eBill.Tests.Jobs
             phone.LineOf("[Manage payments]");
             Assert.Equal(1002, App.Store.State.FirstAsync().Wait().UserInfoState.CurrentAccountId);
 
-            phone.Open("Jane Doe - Prepaid Wireless >");
-            phone.Tap("Add Account");
-            phone.Run("menu");
-            phone.WaitFor<RegisterAccountPage>();
-            phone.Type("Invoice Number", "50301");
-            phone.Type("Amount Due", "42.17");
-            phone.Tap("[Continue]");
+            phone.AddAccount("Jane Doe - Prepaid Wireless >", "50301", "42.17");
             phone.WaitFor<DashboardPage>();
             phone.Run("menu");
             var accounts = phone.Tap("Jane Doe - Prepaid Wireless >");
@@ -175,12 +169,7 @@ namespace eBill.Tests.Jobs
         public void Add_Account_with_an_amount_that_does_not_match_shows_an_alert_and_links_nothing()
         {
             using var phone = TestPhone.SignedIn(_server, "john.doe", "Password2");
-            phone.Open("Jane Doe");
-            phone.Tap("Add Account");
-            phone.Run("menu");
-            phone.Type("Invoice Number", "50301");
-            phone.Type("Amount Due", "42.00");
-            Assert.Contains("don't match an account", phone.Tap("[Continue]"));
+            Assert.Contains("don't match an account", phone.AddAccount("Jane Doe", "50301", "42.00"));
             phone.Run("answer OK");
             Assert.IsType<RegisterAccountPage>(phone.Phone.CurrentPage);
         }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using eBill.Forms.AccountRegistration;
 using eBill.Forms.Dashboard;
 using eBill.Forms.LocateCompany;
 using eBill.Forms.Login;
@@ -108,6 +109,18 @@ namespace eBill.Tests.Support
         {
             Run("menu");
             return Tap(menuItem);
+        }
+
+        /// <summary>Links another account: the flyout's account list, Add Account, the invoice and its amount due, Continue.</summary>
+        public string AddAccount(string accountList, string invoice, string amountDue)
+        {
+            Open(accountList);
+            Tap("Add Account");
+            Run("menu");
+            WaitFor<RegisterAccountPage>();
+            Type("Invoice Number", invoice);
+            Type("Amount Due", amountDue);
+            return Tap("[Continue]");
         }
 
         /// <summary>The app is closed; what it set process-wide goes with it, as with a phone's process.</summary>
