@@ -363,13 +363,13 @@ namespace PhoneHost
                 Quit();
         }
 
-        /// <summary>Waits until no request is out and the screen has not changed for a moment (or the wait runs out).</summary>
+        /// <summary>Waits until no request is out, no work waits for a thread and the screen has not changed for a moment (or the wait runs out).</summary>
         public bool WaitSettled(TimeSpan? timeout = null)
         {
             var until = DateTime.UtcNow + (timeout ?? TimeSpan.FromSeconds(30));
             while (DateTime.UtcNow < until)
             {
-                if (HttpWatch.InFlight == 0 && _platform.IsIdle && DateTime.UtcNow - _drawnAt >= Quiet)
+                if (HttpWatch.InFlight == 0 && ThreadPool.PendingWorkItemCount == 0 && _platform.IsIdle && DateTime.UtcNow - _drawnAt >= Quiet)
                     return true;
                 Thread.Sleep(50);
             }
