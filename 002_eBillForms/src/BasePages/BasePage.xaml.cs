@@ -59,7 +59,9 @@ namespace eBill.Forms.BasePages
                     // context is kept.
                     item.BindingContext ??= BindingContext;
                 }
-            }).AddTo((BindingContext as BaseReduxVM)?.Disposables);
+            });
+            if (BindingContext is BaseReduxVM vm)
+                _toolbarChanged.AddTo(vm.Disposables);
         }
 
         protected override void LayoutChildren(double x, double y, double width, double height)
