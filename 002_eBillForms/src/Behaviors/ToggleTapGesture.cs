@@ -17,13 +17,19 @@ namespace eBill.Forms.Behaviors
                 default,
                 (bindable, value, newValue) =>
                 {
-                    // This runs on every value change, and each run adds another tap recognizer to
-                    // the element.
+                    // This runs on every value change; the tap recognizer is added to the element
+                    // only once.
                     OnViewChanged((View)bindable);
                 });
 
+        private static readonly BindableProperty TapAddedProperty =
+            BindableProperty.CreateAttached("TapAdded", typeof(bool), typeof(ToggleTapGesture), false);
+
         private static void OnViewChanged(View bindable)
         {
+            if ((bool)bindable.GetValue(TapAddedProperty))
+                return;
+            bindable.SetValue(TapAddedProperty, true);
             bindable.GestureRecognizers.Add(new TapGestureRecognizer
             {
                 Command = new Command(() =>
