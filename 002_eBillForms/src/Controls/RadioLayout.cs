@@ -61,10 +61,7 @@ namespace eBill.Forms.Controls
                 // Detached while IsChecked is set, so checking a button doesn't re-enter
                 // OnRadioValueChanged and loop back here.
                 radio.CheckedChanged -= OnRadioValueChanged;
-                if (Equals(radio.Value, SelectedValue))
-                {
-                    radio.IsChecked = true;
-                }
+                radio.IsChecked = Equals(radio.Value, SelectedValue);
                 radio.CheckedChanged += OnRadioValueChanged;
             }
         }
