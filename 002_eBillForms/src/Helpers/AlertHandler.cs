@@ -92,7 +92,7 @@ namespace eBill.Forms.Helpers
             var tcs = new TaskCompletionSource<bool>(alert);
 
             // If the same alert is already queued, it is removed from the popup stack if shown,
-            // its new task is cancelled and stored in its place.
+            // its previous task is cancelled and the new one is stored in its place.
             Alerts.AddOrUpdate(
                 alert,
                 a => tcs,
@@ -102,7 +102,7 @@ namespace eBill.Forms.Helpers
                     {
                         PopupNavigation.Instance.RemovePageAsync(a);
                     }
-                    tcs.TrySetCanceled();
+                    source.TrySetCanceled();
                     return tcs;
                 });
 
