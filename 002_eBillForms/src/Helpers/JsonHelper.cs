@@ -63,9 +63,8 @@ namespace eBill.Forms.Helpers
                     if (propertyType.IsGenericType &&
                         propertyType.GetGenericTypeDefinition() == typeof(List<>))
                     {
-                        // The empty list is created once per member here and handed out for every
-                        // object, so a caller that adds to it changes the value seen by every
-                        // other object.
+                        // A new empty list is handed out for each null value, so no two objects
+                        // share the same list.
                         return new EmptyListValueProvider(baseValueProvider, propertyType);
                     }
                 }
@@ -87,14 +86,14 @@ namespace eBill.Forms.Helpers
 
                 public void SetValue(object target, object value)
                 {
-                    // A null read from JSON is stored as the shared empty list.
-                    this._InnerProvider.SetValue(target, value ?? this._DefaultValue);
+                    // A null read from JSON is stored as a new empty list.
+                    this._InnerProvider.SetValue(target, value ?? Activator.CreateInstance(this._DefaultValue.GetType()));
                 }
 
                 public object GetValue(object target)
                 {
                     // A null list is serialised as [] instead of null.
-                    return this._InnerProvider.GetValue(target) ?? this._DefaultValue;
+                    return this._InnerProvider.GetValue(target) ?? Activator.CreateInstance(this._DefaultValue.GetType());
                 }
             }
         }
