@@ -73,12 +73,12 @@ namespace eBill.Forms.Initialization
 
             Observe(vm.PaymentDueDate, dueDate =>
             {
-                // When the date has passed and payment is 0 or less, the page is told to pay. A
-                // passed date with a positive payment changes nothing, because the CurrentPayment
+                // When the date has passed and payment is above 0, the page is told to pay. A
+                // passed date with a payment of 0 or less changes nothing, because the CurrentPayment
                 // rule has already set that state. A future date always selects SufficientPayment,
                 // even while money is owed. This only runs when PaymentDueDate emits. It is not
                 // checked again as time passes.
-                if (dueDate < DateTime.Now && vm.CurrentPayment.Value <= 0)
+                if (dueDate < DateTime.Now && vm.CurrentPayment.Value > 0)
                     GoTo("MakeAPaymentIfPastDue");
                 else if (dueDate >= DateTime.Now)
                     GoTo("SufficientPayment");
