@@ -104,9 +104,17 @@ namespace eBill.ViewModels.AccountOverview
 												   if (oldNoticeFound || msg.Response.BillStuffers.Count == 0)
 													   return new StoreAccountInfo.Msg(msg.Response, msg.ShouldNavigate);
 
-												   var noticeTasks = await NoticeManager.LoadNotices(msg.Response.BillStuffers);
-												   return new StoreAccountInfo.Msg(msg.Response, msg.ShouldNavigate,
-																				   noticeTasks);
+												   try
+												   {
+													   var noticeTasks = await NoticeManager.LoadNotices(msg.Response.BillStuffers);
+													   return new StoreAccountInfo.Msg(msg.Response, msg.ShouldNavigate,
+																					   noticeTasks);
+												   }
+												   catch (Exception ex)
+												   {
+													   Log.Warning(ex, "Failed to load notices.");
+													   return new StoreAccountInfo.Msg(msg.Response, msg.ShouldNavigate);
+												   }
 											   })
 							   .SelectMany(i => i);
 				}
