@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
 using eBill.Forms;
@@ -201,6 +202,23 @@ namespace eBill.Tests.Jobs
             phone.Tap("[OK]");
             phone.Run("back");
             phone.Tap("John Doe");
+            phone.LineOf("[john.doe_]");
+            Assert.Empty(phone.Phone.Crashes);
+        }
+
+        [Fact]
+        public void A_contact_of_a_type_that_takes_no_new_contacts_keeps_its_web_login_editable()
+        {
+            using var server = CompanyServer.WithSeed(seed =>
+            {
+                var john = seed["Accounts"].First(a => (int)a["AccountID"] == 1001)["AccountContacts"].First(c => (string)c["Name"] == "John Doe");
+                john["ContactTypeId"] = 1;
+                john["ContactType"] = "Primary";
+            });
+            using var phone = TestPhone.SignedIn(server);
+            phone.Open("Contact Information");
+            phone.Tap("John Doe");
+            phone.WaitFor<UpsertContactPage>();
             phone.LineOf("[john.doe_]");
             Assert.Empty(phone.Phone.Crashes);
         }

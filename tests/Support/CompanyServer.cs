@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 
 namespace eBill.Tests.Support
 {
@@ -32,6 +34,16 @@ namespace eBill.Tests.Support
 
         /// <summary>A server started with options of ApiServer's command line: --Seed FILE, --MinAppVersion VERSION, --TokenKey TEXT (--urls ADDRESS overrides the free port).</summary>
         public static CompanyServer With(params string[] options) => new CompanyServer(options);
+
+        /// <summary>A server started on stubs/ApiServer/seed.json as change leaves it.</summary>
+        public static CompanyServer WithSeed(Action<JObject> change, [CallerFilePath] string here = "")
+        {
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "stubs", "ApiServer", "seed.json")));
+            change(seed);
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, seed.ToString());
+            return With("--Seed", file);
+        }
 
         CompanyServer(string[] options)
         {

@@ -350,7 +350,7 @@ namespace eBill.ViewModels.Contacts
             WebUserEditingAllowed = Store.Project(i => i.UserInfoState.IsContactManager)
                 .CombineLatest(SelectedContact,
                     SelectedContactType,
-                    ContactTypes,
+                    Store.Project(i => i.ContactState.ContactTypes),
                     (isManager, currentContact, selectedContactType, availableTypes) =>
                     {
                         // Only contact managers may ever edit the web login.
@@ -373,9 +373,8 @@ namespace eBill.ViewModels.Contacts
                                 return false;
                             }
 
-                            // Looks up the existing contact's type among ContactTypes, which only
-                            // holds types that allow new contacts. A type missing from that list
-                            // gives false.
+                            // Looks up the existing contact's type among all contact types in the
+                            // store. A type missing from that list gives false.
                             var currentTypeData = availableTypes.FirstOrDefault(c => c.ContactTypeId == currentContact.ContactTypeId);
                             return currentTypeData?.AllowWebUser ?? false;
                         }
