@@ -143,7 +143,14 @@ namespace eBill.ViewModels.LocateCompany
 
                         if (msg.Response.BillStuffer != null)
                         {
-                            notices = await NoticeManager.LoadNotices(msg.Response.BillStuffer);
+                            try
+                            {
+                                notices = await NoticeManager.LoadNotices(msg.Response.BillStuffer);
+                            }
+                            catch (Exception)
+                            {
+                                // Notices stay empty when they cannot be loaded, so the themes still follow.
+                            }
                         }
 
                         return new NoticesLoaded.Msg(msg.Response, notices);
