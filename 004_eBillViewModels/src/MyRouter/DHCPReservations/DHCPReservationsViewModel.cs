@@ -38,7 +38,7 @@ namespace eBill.ViewModels.MyRouter.DHCPReservations
                 .CombineLatest(Store.Project(i => i.RouterState.Devices), (selected, devices) =>
                     devices.FirstOrDefault(d => d.DeviceID == selected)).ToReadOnlyReactiveProperty().AddTo(Disposables);
 
-            var deviceId = selectedDevice.Select(d => d.DeviceID).ToReadOnlyReactivePropertySlim().AddTo(Disposables);
+            var deviceId = selectedDevice.Where(d => d != null).Select(d => d.DeviceID).ToReadOnlyReactivePropertySlim().AddTo(Disposables);
 
             // Saving takes precedence over the loading state; Loading is the value until both
             // sources emit.
@@ -52,7 +52,8 @@ namespace eBill.ViewModels.MyRouter.DHCPReservations
             // discarding unsaved edits.
             _Reservations = selectedDevice.Select(i =>
                     new Utilities.EditableList<DHCPReservationWrapper>(
-                        i.DHCPReservations.Select(d => new DHCPReservationWrapper(d))))
+                        i?.DHCPReservations.Select(d => new DHCPReservationWrapper(d))
+                        ?? Enumerable.Empty<DHCPReservationWrapper>()))
                 .ToReactiveProperty()
                 .AddTo(Disposables);
 
