@@ -34,11 +34,12 @@ namespace eBill.ViewModels.MyRouter.IPRestrictions
 
 		public IPRestrictionsViewModel(IStore<AppState> store) : base(store)
 		{
-			// FirstOrDefault gives null when the selected ID is not among the loaded devices, and
-			// the selectors below read d without a null check.
+			// FirstOrDefault gives null when the selected ID is not among the loaded devices; those
+			// nulls are skipped so the selectors below can read d without a null check.
 			var device = Observable.CombineLatest(Store.Project(i => i.RouterState.SelectedDevice),
 												  Store.Project(i => i.RouterState.Devices),
-												  (selected, devices) => devices.FirstOrDefault(d => d.DeviceID == selected));
+												  (selected, devices) => devices.FirstOrDefault(d => d.DeviceID == selected))
+									.Where(d => d != null);
 
 			var deviceId = device.Select(d => d.DeviceID)
 								 .ToReadOnlyReactivePropertySlim();
