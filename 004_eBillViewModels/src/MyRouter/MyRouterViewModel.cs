@@ -117,11 +117,16 @@ namespace eBill.ViewModels.MyRouter
 			// then.
 			RebootDeviceCommand = this.CreateCommand(async () =>
 			{
-				var confirmed = await alerter
-					.Query("Are you sure you would like to reboot " + Routers.SelectedItem.Value.DisplayName + "?", "Confirm Reboot", "Reboot", "Cancel");
+				var router = Routers.SelectedItem.Value;
+				if (router == null)
+					return;
 
-				if (confirmed)
-					Store.Dispatch(new RebootDevice.Msg(Routers.SelectedItem.Value.DeviceID));
+				var confirmed = await alerter
+					.Query("Are you sure you would like to reboot " + router.DisplayName + "?", "Confirm Reboot", "Reboot", "Cancel");
+
+				var current = Routers.SelectedItem.Value;
+				if (confirmed && current != null)
+					Store.Dispatch(new RebootDevice.Msg(current.DeviceID));
 			}, LoadingDevices.Select(i => i != LoadState.SecondaryLoading));
 
 			ViewWirelessSettingsCommand = this.CreateCommand(() => new ShowWirelessSettings.Msg(Routers.SelectedItem.Value.DeviceID), LoadingDevices.Select(state => state == LoadState.Loaded));
@@ -130,8 +135,12 @@ namespace eBill.ViewModels.MyRouter
 			// appears. Unlike the other views, this command has no Loaded condition.
 			ViewLANHostsCommand = this.CreateCommand(() =>
 			{
-				Store.Dispatch(new LoadLANHosts.Msg(Routers.SelectedItem.Value.DeviceID));
-				Store.Dispatch(new ShowLANHosts.Msg(Routers.SelectedItem.Value.DeviceID));
+				var selected = Routers.SelectedItem.Value;
+				if (selected == null)
+					return;
+
+				Store.Dispatch(new LoadLANHosts.Msg(selected.DeviceID));
+				Store.Dispatch(new ShowLANHosts.Msg(selected.DeviceID));
 			});
 
 			// These views need a loaded, selected router, because the DeviceID comes from the
