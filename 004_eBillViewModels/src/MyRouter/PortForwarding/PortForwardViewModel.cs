@@ -96,7 +96,7 @@ namespace eBill.ViewModels.MyRouter.PortForwarding
             // the UI dispatcher to the current list, so they are marked as changes until saved.
             Store.Msgs
                  .OfType<AddPortForward.Msg>()
-                 .SubscribeOnUIDispatcher()
+                 .ObserveOnUIDispatcher()
                  .Subscribe(msg => PortForwards.Value.Add(new PortWrapper(msg.Mapping, Applications, true)))
                  .AddTo(Disposables);
         }
