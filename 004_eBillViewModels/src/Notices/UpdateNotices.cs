@@ -67,7 +67,12 @@ namespace eBill.ViewModels.Notices
                         var before = i.CompanyInfoState.Notices;
                         // IndexOf finds the wrapper by reference equality, so it must be the same
                         // instance that is held in state; otherwise the index is -1.
-                        return before.SetItem(i.CompanyInfoState.Notices.IndexOf(msg.Wrapper), newWrapper);
+                        var index = i.CompanyInfoState.Notices.IndexOf(msg.Wrapper);
+                        if (index < 0)
+                        {
+                            return before;
+                        }
+                        return before.SetItem(index, newWrapper);
                     });
                 }
             }
