@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using eBill.Forms.Payments;
 using eBill.Tests.Support;
@@ -182,9 +180,8 @@ namespace eBill.Tests.Jobs
         static int Loads(CompanyServer server) => server.Log.Count(line => line.Contains("GET /acme/api/v2/deposits"));
 
         /// <summary> A company that forbids removing the AutoPay method; an expired card is saved. </summary>
-        static CompanyServer StrictCompany([CallerFilePath] string here = "")
+        static CompanyServer StrictCompany() => CompanyServer.WithSeed(seed =>
         {
-            var seed = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "..", "..", "stubs", "ApiServer", "seed.json")));
             var methods = seed["Accounts"].First(a => (int)a["AccountID"] == 1001)["PaymentMethods"];
             methods["AllowAutopayCancellation"] = false;
             var expired = (JObject)methods["CreditCards"][0].DeepClone();
@@ -193,10 +190,7 @@ namespace eBill.Tests.Jobs
             expired["ExpireDate"] = "2020-01-31T00:00:00";
             expired["EnrolledInAutoPay"] = false;
             ((JArray)methods["CreditCards"]).Add(expired);
-            var file = Path.GetTempFileName();
-            File.WriteAllText(file, seed.ToString());
-            return CompanyServer.With("--Seed", file);
-        }
+        });
 
         [Fact]
         public void Company_rules_keep_expired_cards_out_of_payments_and_the_autopay_method_saved()
@@ -213,6 +207,16 @@ namespace eBill.Tests.Jobs
             phone.LineOf("This payment method cannot be removed as it is enrolled in automatic payments.");
             phone.Tap("[OK]");
             Assert.DoesNotContain(server.Log, line => line.Contains("DELETE"));
+
+            // The expired card is renewed; its year is not among the years offered.
+            phone.Run($"tap {phone.LineOf("**** **** **** 0005") + 2}");
+            phone.WaitFor<UpdateCreditCardPage>();
+            phone.Pick("[pick: ]", "2030");
+            phone.Pick("[pick: 01 - Jan]", "06 - Jun");
+            phone.Type("CVV", "321");
+            phone.Tap("[Update Card]");
+            phone.Tap("Card successfully updated.");
+            phone.LineOf("Expires June 2030");
 
             phone.Open("Auto Pay");
             phone.LineOf("[Use For Auto Pay]");

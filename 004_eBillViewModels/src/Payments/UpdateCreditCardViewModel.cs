@@ -126,7 +126,7 @@ namespace eBill.ViewModels.Payments {
 			// Picker changes write back the last day of the chosen month, e.g. month 2 and year
 			// 2024 give 2024-02-29. December takes the day before January 1 of the next year,
 			// because month 13 is not a valid DateTime.
-			MonthRange.SelectedItem.CombineLatest(YearRange.SelectedItem.Select(int.Parse), (m, y) => {
+			MonthRange.SelectedItem.CombineLatest(YearRange.SelectedItem.Where(y => y != null).Select(int.Parse), (m, y) => {
 				if (m.Month == 12) {
 					return new DateTime(y + 1, 1, 1).AddDays(-1);
 				} else {
