@@ -50,7 +50,7 @@ namespace eBill.ViewModels.Utilities
             // For each new list, ORs together every item's HasErrors stream, starting from false
             // so an empty list reports no errors.
             HasErrors = _Items
-                .SelectMany(
+                .Select(
                     i =>
                          i.Select(
                             x => from item in x.HasErrors select item
@@ -60,6 +60,7 @@ namespace eBill.ViewModels.Utilities
                                 (item, errorItem) => item.CombineLatest(errorItem, (b, b1) => b || b1)
                                 ) // IObs<bool>
                 )
+                .Switch()
                 .DisposePreviousValue()
                 .ToReadOnlyReactiveProperty()
                 .AddTo(Disposables);
@@ -67,7 +68,7 @@ namespace eBill.ViewModels.Utilities
             // True when any item reports changes or when the list itself has been replaced by Add
             // or Remove, since each replacement is a new list instance.
             HasChanges = _Items
-                .SelectMany(
+                .Select(
                     i => i.Select(
                         x => from item in x.HasChanges select item // IObs<bool>
                         )
@@ -76,6 +77,7 @@ namespace eBill.ViewModels.Utilities
                             (item, next) => item.CombineLatest(next, (b, b1) => b || b1)
                         )
                 )
+                .Switch()
                 .DisposePreviousValue()
                 .CombineLatest(
                     from i in _Items
