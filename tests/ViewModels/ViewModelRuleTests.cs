@@ -209,8 +209,11 @@ namespace eBill.Tests.ViewModels
         }
 
         [Fact]
-        public async Task AConflictShowsTheConflictMessage() =>
+        public async Task AConflictShowsTheConflictMessageOrWithoutOneTheFallback()
+        {
             Assert.Equal("Account already linked.", await AlertFor(HttpStatusCode.Conflict, "{\"ConflictCode\":3,\"Message\":\"Account already linked.\"}"));
+            Assert.Equal("Fallback text.", await AlertFor(HttpStatusCode.Conflict));
+        }
 
         [Theory]
         [InlineData(HttpStatusCode.BadRequest, "{\"ErrorCode\":20000,\"UserMessage\":\"Amount is too large.\"}", "Amount is too large.")]

@@ -61,9 +61,15 @@ namespace eBill.ViewModels.Utilities
                                 else if (flurlException.Call.HttpStatus == HttpStatusCode.Conflict)
                                 {
                                     // A 409 body is read as a ConflictMessage; a parse failure
-                                    // here is not caught and ends this inner stream without an
-                                    // alert.
-                                    exceptionResponse = await ParseErrorCodes(flurlException);
+                                    // here leaves the fallback message to be shown.
+                                    try
+                                    {
+                                        exceptionResponse = await ParseErrorCodes(flurlException);
+                                    }
+                                    catch
+                                    {
+                                        // Silently fail
+                                    }
                                 }
                                 else if (flurlException.Call.HttpStatus == HttpStatusCode.BadRequest ||
                                     flurlException.Call.HttpStatus == HttpStatusCode.InternalServerError)
