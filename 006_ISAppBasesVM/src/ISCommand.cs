@@ -14,7 +14,7 @@ namespace IS.AppBases.VM {
         /// The action to perform while executing the command.
         /// </param>
         public ISCommand(Action<T> execute)
-            : base(o => execute((T)o)) {
+            : base(o => { if (!IsNullForValueType(o)) execute((T)o); }) {
             // The base lambda captures execute, so a null would otherwise only fail later, at
             // execution time, not here.
             if (execute == null) throw new ArgumentNullException("execute");
@@ -30,12 +30,16 @@ namespace IS.AppBases.VM {
         /// A function that is evaluated to determine whether the command should be executed.
         /// </param>
         public ISCommand(Action<T> execute, Func<T, bool> canExecute)
-            : base(o => execute((T)o), o => canExecute((T)o)) {
+            : base(o => { if (!IsNullForValueType(o)) execute((T)o); }, o => !IsNullForValueType(o) && canExecute((T)o)) {
             // Checked after the base call, so a null is reported here rather than on first use.
             if (execute == null) throw new ArgumentNullException("execute");
             // Without this check, a null canExecute would surface only when the command's state is
             // first queried.
             if (canExecute == null) throw new ArgumentNullException("canExecute");
+        }
+
+        private static bool IsNullForValueType(object o) {
+            return o == null && default(T) != null;
         }
     }
 }
