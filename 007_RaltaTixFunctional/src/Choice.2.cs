@@ -312,23 +312,23 @@ namespace RaltaTix.Functional
                 switch (_Index)
                 {
                     case 1:
-                        h += this._Value1.GetHashCode();
+                        h += this._Value1 == null ? 0 : this._Value1.GetHashCode();
                         h *= 31;
                         break;
                     case 2:
-                        h += this._Value2.GetHashCode();
+                        h += this._Value2 == null ? 0 : this._Value2.GetHashCode();
                         h *= 31;
                         break;
                     case 3:
-                        h += this._Value3.GetHashCode();
+                        h += this._Value3 == null ? 0 : this._Value3.GetHashCode();
                         h *= 31;
                         break;
                     case 4:
-                        h += this._Value4.GetHashCode();
+                        h += this._Value4 == null ? 0 : this._Value4.GetHashCode();
                         h *= 31;
                         break;
                     case 5:
-                        h += this._Value5.GetHashCode();
+                        h += this._Value5 == null ? 0 : this._Value5.GetHashCode();
                         h *= 31;
                         break;
                     // Every invalid value hashes to 0. This agrees with Equals, which treats all
