@@ -425,27 +425,27 @@ namespace RaltaTix.Functional
             var h = 1;
             switch (_Index) {
                 case 1:
-                    h += _Value1.GetHashCode();
+                    h += _Value1 == null ? 0 : _Value1.GetHashCode();
                     h *= 31;
                     break;
                 case 2:
-                    h += _Value2.GetHashCode();
+                    h += _Value2 == null ? 0 : _Value2.GetHashCode();
                     h *= 31;
                     break;
                 case 3:
-                    h += _Value3.GetHashCode();
+                    h += _Value3 == null ? 0 : _Value3.GetHashCode();
                     h *= 31;
                     break;
                 case 4:
-                    h += _Value4.GetHashCode();
+                    h += _Value4 == null ? 0 : _Value4.GetHashCode();
                     h *= 31;
                     break;
                 case 5:
-                    h += _Value5.GetHashCode();
+                    h += _Value5 == null ? 0 : _Value5.GetHashCode();
                     h *= 31;
                     break;
                 case 6:
-                    h += _Value6.GetHashCode();
+                    h += _Value6 == null ? 0 : _Value6.GetHashCode();
                     h *= 31;
                     break;
                 default:
