@@ -256,11 +256,11 @@ namespace RaltaTix.Functional
             switch (_Index)
             {
             case Index1:
-                // Calls GetHashCode on the stored value, so this expects a non-null value.
-                hashCode = (hashCode + _Value1.GetHashCode()) * 31;
+                // A null stored value contributes 0 to the hash.
+                hashCode = (hashCode + (_Value1 == null ? 0 : _Value1.GetHashCode())) * 31;
                 break;
             case Index2:
-                hashCode = (hashCode + _Value2.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value2 == null ? 0 : _Value2.GetHashCode())) * 31;
                 break;
             default:
                 return 0;
@@ -561,13 +561,13 @@ namespace RaltaTix.Functional
             switch (_Index)
             {
             case Index1:
-                hashCode = (hashCode + _Value1.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value1 == null ? 0 : _Value1.GetHashCode())) * 31;
                 break;
             case Index2:
-                hashCode = (hashCode + _Value2.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value2 == null ? 0 : _Value2.GetHashCode())) * 31;
                 break;
             case Index3:
-                hashCode = (hashCode + _Value3.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value3 == null ? 0 : _Value3.GetHashCode())) * 31;
                 break;
             default:
                 return 0;
@@ -936,16 +936,16 @@ namespace RaltaTix.Functional
             switch (_Index)
             {
             case Index1:
-                hashCode = (hashCode + _Value1.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value1 == null ? 0 : _Value1.GetHashCode())) * 31;
                 break;
             case Index2:
-                hashCode = (hashCode + _Value2.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value2 == null ? 0 : _Value2.GetHashCode())) * 31;
                 break;
             case Index3:
-                hashCode = (hashCode + _Value3.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value3 == null ? 0 : _Value3.GetHashCode())) * 31;
                 break;
             case Index4:
-                hashCode = (hashCode + _Value4.GetHashCode()) * 31;
+                hashCode = (hashCode + (_Value4 == null ? 0 : _Value4.GetHashCode())) * 31;
                 break;
             default:
                 return 0;
