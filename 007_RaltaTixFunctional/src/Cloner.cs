@@ -61,7 +61,7 @@ namespace RaltaTix.Functional
 				.OrderByDescending(i => i.Parameters.Count)
 				.First();
 
-			var allProps = type.GetRuntimeProperties().ToList();
+			var allProps = _AllProps;
 
 			// Constructor parameters are matched to properties by lower-cased name, so a parameter
 			// with no same-named property gets no argument and Expression.New throws.
@@ -100,7 +100,7 @@ namespace RaltaTix.Functional
 				.First();
 
 			var indexer = dictExpr.Type.GetRuntimeProperty("Item");
-			var allProps = type.GetRuntimeProperties().ToList();
+			var allProps = _AllProps;
 
 			// Looks up each property by name in the map; a missing key throws KeyNotFoundException
 			// when the routine runs, and a value of the wrong type fails the cast.
@@ -134,7 +134,7 @@ namespace RaltaTix.Functional
 			var add = typeof(Dictionary<string, object>).GetRuntimeMethods().First(i => i.Name == "Add");
 			var input = Expression.Parameter(type);
 
-			var assignments = type.GetRuntimeProperties().Select(i => new
+			var assignments = _AllProps.Select(i => new
 				{
 					Key = Expression.Constant(i.Name),
 					Value = Expression.Convert(Expression.Property(input, i), typeof(object)),
@@ -210,9 +210,10 @@ namespace RaltaTix.Functional
 		}
 
 		/// <summary>
-		/// Must be initialized before GetCloneExprWithProp runs; Lazy defers that call until after
-		/// static initialization, so this field is already set.
+		/// The instance properties without index parameters, the only ones the routines can read or
+		/// assign. Lazy defers building the routines until after static initialization, so this
+		/// field is already set.
 		/// </summary>
-		private static readonly IReadOnlyList<PropertyInfo> _AllProps = typeof(T).GetRuntimeProperties().ToList();
+		private static readonly IReadOnlyList<PropertyInfo> _AllProps = typeof(T).GetRuntimeProperties().Where(i => i.GetMethod != null && !i.GetMethod.IsStatic && i.GetIndexParameters().Length == 0).ToList();
 	}
 }
