@@ -123,7 +123,12 @@ namespace RaltaTix.Functional
 		IEnumerator IEnumerable.GetEnumerator() => ((IEnumerable) Value).GetEnumerator();
 
 		[Pure]
-		public bool Equals(Map<TKey, TValue> other) => Value.SequenceEqual(other.Value);
+		public bool Equals(Map<TKey, TValue> other)
+		{
+			var theirs = other.Value;
+			return Value.Count == theirs.Count && Value.All(i =>
+				theirs.TryGetValue(i.Key, out var v) && EqualityComparer<TValue>.Default.Equals(i.Value, v));
+		}
 
 		[Pure]
 		public override bool Equals(object obj) => obj is Map<TKey, TValue> m && Equals(m);
@@ -138,10 +143,9 @@ namespace RaltaTix.Functional
 
 				foreach (var i in x)
 				{
-					// The running hash is hash*31 + pair hash. It starts at 1, so the empty map
-					// hashes to 31^0 = 1. Unchecked overflow wraps around silently.
-					hash *= 31;
-
+					// Each pair hash is added to a total that starts at 1, so the result does not
+					// depend on enumeration order and the empty map hashes to 1. Unchecked overflow
+					// wraps around silently.
 					if (!i.IsNull())
 						hash += i.GetHashCode();
 				}
