@@ -83,13 +83,19 @@ namespace IS.Licensing
 
         public static LicensingPage FromList(List<LibraryWrapper> libraries) => new LicensingPage(libraries);
 
-        protected virtual void LibrarySelected(object sender, ItemTappedEventArgs e)
+        protected virtual async void LibrarySelected(object sender, ItemTappedEventArgs e)
         {
-            if (e.Item is LibraryWrapper library)
+            if (e.Item is LibraryWrapper library && Uri.TryCreate(library.Website, UriKind.Absolute, out var uri))
             {
-                // The Uri constructor throws on a null or relative Website, and the returned task
-                // is not awaited.
-                Launcher.OpenAsync(new Uri(library.Website));
+                // Only an absolute Website is opened, and launch failures are caught and logged.
+                try
+                {
+                    await Launcher.OpenAsync(uri);
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex);
+                }
             }
         }
 
