@@ -331,9 +331,9 @@ namespace IS.Redux.Forms.Navigation
                         // modal or popup navigation.
                         if (root == typeof(PushModalMsg))
                         {
-                            // With safePush, the push is skipped when the first entry of the modal
+                            // With safePush, the push is skipped when the top entry of the modal
                             // stack already has this view model.
-                            if (safePush && Application.Current.MainPage.Navigation.ModalStack.FirstOrDefault()?.BindingContext.GetType() == viewModel)
+                            if (safePush && Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext.GetType() == viewModel)
                             {
                                 return;
                             }
@@ -344,7 +344,7 @@ namespace IS.Redux.Forms.Navigation
                         // and then dropped.
                         if (root == typeof(PushPopupMsg) && page is PopupPage popupPage)
                         {
-                            if (safePush && PopupNavigation.PopupStack.FirstOrDefault()?.BindingContext.GetType() == viewModel)
+                            if (safePush && PopupNavigation.PopupStack.LastOrDefault()?.BindingContext.GetType() == viewModel)
                             {
                                 return;
                             }
@@ -392,7 +392,7 @@ namespace IS.Redux.Forms.Navigation
                     {
                         if (root == typeof(PopModalMsg))
                         {
-                            var current = Application.Current.MainPage.Navigation.ModalStack.FirstOrDefault();
+                            var current = Application.Current.MainPage.Navigation.ModalStack.LastOrDefault();
                             // The modal's view models are disposed before it is popped. Popping a
                             // modal raises none of the NavigationPage events that dispose pages.
                             RecursivelyDisposePage(current);
