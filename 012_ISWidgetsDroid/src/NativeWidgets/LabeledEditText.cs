@@ -253,9 +253,8 @@ namespace IS.Widgets.Droid.NativeWidgets
 				labelTextPainter.SetTypeface(_CollapsingTextHelper.CollapsedTypeface);
 				labelTextPainter.TextSize = _CollapsingTextHelper.CollapsedTextSize;
 
-				// Adds room for the label's height on top of the base padding, divided by the
-				// scaled density.
-				paddingTop = (int)(_BasePaddingTop + (labelTextPainter.TextSize + labelTextPainter.Descent() - labelTextPainter.Ascent()) / Context.Resources.DisplayMetrics.ScaledDensity);
+				// Adds room for the label's height, in pixels, on top of the base padding.
+				paddingTop = (int)(_BasePaddingTop + (labelTextPainter.TextSize + labelTextPainter.Descent() - labelTextPainter.Ascent()));
 			}
 			if (paddingTop != PaddingTop)
 			{
