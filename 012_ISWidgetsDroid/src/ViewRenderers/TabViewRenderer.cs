@@ -118,7 +118,7 @@ namespace IS.Widgets.Droid.ViewRenderers
                     tabAt.CustomView.Measure(widthConstraint, heightConstraint);
                     heightConstraint = Math.Max((int) result.Request.Height, tabAt.CustomView.MeasuredHeight);
 
-                    result = new SizeRequest(new Size(widthConstraint, heightConstraint), result.Minimum);
+                    result = new SizeRequest(new Size(result.Request.Width, heightConstraint), result.Minimum);
                 }
             }
 
@@ -209,24 +209,27 @@ namespace IS.Widgets.Droid.ViewRenderers
 
         void NativeTabSelected(object sender, TabLayout.TabSelectedEventArgs e)
         {
-            // Skipped when the index already matches, so a selection coming from FormsTabSelected
+            // Maps the tab position onto the items that got a tab, that is those with a title.
+            var enumerable = Element.ItemsSource.Cast<object>().Where(i => !String.IsNullOrWhiteSpace(Element.TitleTemplate(i)));
+            var tabItem = enumerable.ElementAt(Control.SelectedTabPosition);
+            // Skipped when the item already matches, so a selection coming from FormsTabSelected
             // does not loop back.
-            if (Element.SelectedIndex != Control.SelectedTabPosition)
+            if (tabItem != Element.SelectedItem)
             {
-                var enumerable = Element.ItemsSource.Cast<object>();
-                // Maps the tab position straight onto the item index in ItemsSource.
-                Element.SelectedItem = enumerable.ElementAt(Control.SelectedTabPosition);
+                Element.SelectedItem = tabItem;
             }
         }
 
         void FormsTabSelected()
         {
             var selectedIndex = Element.SelectedIndex;
+            var items = Element.ItemsSource.Cast<object>().ToList();
 
             // An index of -1 means no selection and leaves the native tabs unchanged.
-            if (selectedIndex != -1 && Control.TabCount > 0)
+            if (selectedIndex != -1 && selectedIndex < items.Count && Control.TabCount > 0 && !String.IsNullOrWhiteSpace(Element.TitleTemplate(items[selectedIndex])))
             {
-                Control.GetTabAt(selectedIndex).Select();
+                var position = items.Take(selectedIndex).Count(i => !String.IsNullOrWhiteSpace(Element.TitleTemplate(i)));
+                Control.GetTabAt(position)?.Select();
             }
         }
 
