@@ -84,7 +84,7 @@ namespace eBill.ViewModels.MyRouter.DHCPReservations
 
             // Picks up reservations confirmed on the add screen and appends them as unsaved
             // changes to the current list.
-            Store.Msgs.OfType<AddNewReservation.Msg>().SubscribeOnUIDispatcher().Subscribe(msg =>
+            Store.Msgs.OfType<AddNewReservation.Msg>().ObserveOnUIDispatcher().Subscribe(msg =>
             {
                 Reservations.Value.Add(new DHCPReservationWrapper(msg.Reservation));
             }).AddTo(Disposables);

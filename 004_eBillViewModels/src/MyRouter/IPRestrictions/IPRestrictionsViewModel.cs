@@ -100,7 +100,7 @@ namespace eBill.ViewModels.MyRouter.IPRestrictions
 			// dispatcher because it is bound to the view.
 			store.Msgs
 				 .OfType<AddIPAccessRestriction.Msg>()
-				 .SubscribeOnUIDispatcher()
+				 .ObserveOnUIDispatcher()
 				 .Subscribe(msg => Restrictions.Value.Add(new IPRestrictionWrapper(msg.Restriction)))
 				 .AddTo(Disposables);
 		}
