@@ -1,4 +1,4 @@
-// Stands in for the device services the Android head registers (001_eBillDroid's plugins and the
+// Stands in for the device services the Android head registers (eBill.Droid's plugins and the
 // Xamarin.Essentials calls behind IS.Essentials): secure storage kept in a JSON file of the data
 // folder, the app's version, the device, its theme support, and documents saved to files whose
 // path is printed instead of opening a viewer.

@@ -1,4 +1,4 @@
-// Stands in for 001_eBillDroid's ViewCapturer: nothing is drawn here, so the capture is a blank
+// Stands in for eBill.Droid's ViewCapturer: nothing is drawn here, so the capture is a blank
 // PNG as wide as the first element and as high as all of them stacked, in the theme's background.
 using System;
 using System.Buffers.Binary;
