@@ -11,7 +11,7 @@ using Xunit;
 
 namespace eBill.Tests.Jobs
 {
-    /// <summary>J4 (recover a forgotten password) and J5 (register a web login), from the login page.</summary>
+    /// <summary>Recovering a forgotten password and registering a web login, from the login page.</summary>
     [Collection("Xamarin.Forms")]
     public class AccountAccessTests : IClassFixture<CompanyServer>
     {

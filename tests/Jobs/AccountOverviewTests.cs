@@ -20,7 +20,7 @@ using Xunit;
 
 namespace eBill.Tests.Jobs
 {
-    /// <summary>J7 dashboard, J12 bills, J13 paper or e-mail bills, J17 notices: Jane Doe at Acme (accounts 1001 and 1002).</summary>
+    /// <summary>The dashboard, bills, paper or e-mail bills and notices: Jane Doe at Acme (accounts 1001 and 1002).</summary>
     [Collection("Xamarin.Forms")]
     public class AccountOverviewTests : IClassFixture<CompanyServer>
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace eBill.Tests.Jobs
 {
-    /// <summary> J8-J11, J14, J15: each test has its own server, as the jobs change what it keeps. </summary>
+    /// <summary>Payments, payment methods and AutoPay: each test has its own server, as the jobs change what it keeps.</summary>
     [Collection("Xamarin.Forms")]
     public class PaymentTests
     {

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace eBill.Tests.Jobs
 {
-    /// <summary>J20 contacts, J21 e-mail addresses, J22 password and security question.</summary>
+    /// <summary>Contacts, e-mail addresses, password and security question.</summary>
     [Collection("Xamarin.Forms")]
     public class ProfileTests : IClassFixture<CompanyServer>
     {

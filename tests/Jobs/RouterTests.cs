@@ -11,7 +11,7 @@ using Xunit;
 
 namespace eBill.Tests.Jobs
 {
-    /// <summary>J23: the home router's settings for account 1001 (routers 7001 and 7002).</summary>
+    /// <summary>The home router's settings for account 1001 (routers 7001 and 7002).</summary>
     [Collection("Xamarin.Forms")]
     public class RouterTests : IClassFixture<CompanyServer>
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace eBill.Tests.Jobs
 {
-    /// <summary>J16 usage, J18 directory search, J19 trouble tickets: Jane Doe (account 1001) at Acme.</summary>
+    /// <summary>Usage, directory search and trouble tickets: Jane Doe (account 1001) at Acme.</summary>
     [Collection("Xamarin.Forms")]
     public class ServiceTests : IClassFixture<CompanyServer>
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace eBill.Tests.Jobs
 {
-    /// <summary>J24: the app's settings, theme, updates, licences and the flyout's company links.</summary>
+    /// <summary>The app's settings, theme, updates, licences and the flyout's company links.</summary>
     [Collection("Xamarin.Forms")]
     public class SettingsTests : IClassFixture<CompanyServer>
     {

@@ -76,7 +76,7 @@ namespace eBill.Tests.Support
             }
         }
 
-        /// <summary>J1: searches the zip code 12345 and chooses Acme Telephone Cooperative.</summary>
+        /// <summary>Searches the zip code 12345 and chooses Acme Telephone Cooperative.</summary>
         public LoginPage ChooseAcme()
         {
             WaitFor<LocateCompanyPage>();
@@ -86,7 +86,7 @@ namespace eBill.Tests.Support
             return WaitFor<LoginPage>();
         }
 
-        /// <summary>J2: signs in on the login page and waits for the dashboard.</summary>
+        /// <summary>Signs in on the login page and waits for the dashboard.</summary>
         public DashboardPage SignIn(string username = "jane.doe", string password = "Password1")
         {
             Type("Username", username);
