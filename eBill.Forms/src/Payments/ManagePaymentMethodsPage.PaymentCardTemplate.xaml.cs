@@ -8,7 +8,7 @@ namespace eBill.Forms.Payments
 {
 	public partial class ManagePaymentMethodsPage : eBill.Forms.BasePages.BasePage
 	{
-		private sealed partial class bm
+		private sealed partial class PaymentCardTemplate
 		{
 			internal object LoadDataTemplate()
 			{

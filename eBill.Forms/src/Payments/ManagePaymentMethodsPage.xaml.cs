@@ -11,11 +11,11 @@ namespace eBill.Forms.Payments
         {
             // Builds the layout from XAML; named controls are null before this.
             InitializeComponent();
-            // The payment card (bm) looks its resources up in this page first.
-            BindableLayout.SetItemTemplate(PaymentOptionsLayout, new DataTemplate(new bm { parentValues = new object[] { this } }.LoadDataTemplate));
+            // The payment card template looks its resources up in this page first.
+            BindableLayout.SetItemTemplate(PaymentOptionsLayout, new DataTemplate(new PaymentCardTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
         }
 
-        private sealed partial class bm
+        private sealed partial class PaymentCardTemplate
         {
             internal object[] parentValues;
         }

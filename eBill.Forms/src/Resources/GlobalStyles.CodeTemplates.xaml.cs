@@ -12,7 +12,7 @@ namespace eBill.Forms.Resources
         {
             InitializeComponent();
             Add("AlertPageTemplate", new ControlTemplate(CreateAlertPage));
-            Add("CheckedRadioTemplate", new ControlTemplate(new bf().LoadDataTemplate));
+            Add("CheckedRadioTemplate", new ControlTemplate(new CheckedRadioTemplate().LoadDataTemplate));
             Add("ChangesBanner", new ControlTemplate(() => UnsavedChangesAlertTemplate.CreateContent()));
         }
 

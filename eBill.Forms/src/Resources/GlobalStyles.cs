@@ -3,7 +3,7 @@ namespace eBill.Forms.Resources {
     
     public partial class GlobalStyles : global::Xamarin.Forms.ResourceDictionary {
         
-        private sealed partial class bf {
+        private sealed partial class CheckedRadioTemplate {
             
             /// <summary>
             /// Builds a fresh control template tree on each call, so every templated control gets
