@@ -31,19 +31,19 @@ namespace eBill.Forms.DirectorySearch
         /// present; otherwise false with a null value, so callers must check the flag before
         /// reading the list.
         /// </summary>
-        private static (Lst<DirectoryListing> value, bool stateSet) tvm(DirectorySearchViewModel? vm) 
+        private static (Lst<DirectoryListing> value, bool stateSet) GetListingsValue(DirectorySearchViewModel? vm) 
             => vm?.DirectoryListings is { } l ? (l.Value, true) : (null!, false);
 
         /// <summary>
         /// Passes the view model through unchanged as an untyped object, or null when there is
         /// none.
         /// </summary>
-        private static object? tsvm(DirectorySearchViewModel? vm) => vm;
+        private static object? GetViewModel(DirectorySearchViewModel? vm) => vm;
 
         /// <summary>
         /// Null when either the view model or its DirectoryListings is null.
         /// </summary>
-        private static object? tdls(DirectorySearchViewModel? vm) => vm?.DirectoryListings;
+        private static object? GetDirectoryListings(DirectorySearchViewModel? vm) => vm?.DirectoryListings;
 
         private sealed class BindingClosure
         {
