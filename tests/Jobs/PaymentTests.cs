@@ -12,7 +12,7 @@ namespace eBill.Tests.Jobs
     public class PaymentTests
     {
         [Fact]
-        public void J8_a_customer_pays_a_typed_amount_after_accepting_the_terms()
+        public void A_customer_pays_a_typed_amount_after_accepting_the_terms()
         {
             using var server = new CompanyServer();
             using var phone = TestPhone.SignedIn(server);
@@ -45,7 +45,7 @@ namespace eBill.Tests.Jobs
         }
 
         [Fact]
-        public void J9_a_customer_adds_a_card_and_a_bank_account_updates_the_card_and_deletes_a_method()
+        public void A_customer_adds_a_card_and_a_bank_account_updates_the_card_and_deletes_a_method()
         {
             using var server = new CompanyServer();
             using var phone = TestPhone.SignedIn(server);
@@ -101,7 +101,7 @@ namespace eBill.Tests.Jobs
         }
 
         [Fact]
-        public void J10_a_customer_moves_autopay_to_the_bank_account_and_turns_it_off()
+        public void A_customer_moves_autopay_to_the_bank_account_and_turns_it_off()
         {
             using var server = new CompanyServer();
             using var phone = TestPhone.SignedIn(server);
@@ -130,7 +130,7 @@ namespace eBill.Tests.Jobs
         }
 
         [Fact]
-        public void J11_a_prepaid_customer_changes_the_auto_renew_method()
+        public void A_prepaid_customer_changes_the_auto_renew_method()
         {
             using var server = new CompanyServer();
             using var phone = TestPhone.SignedIn(server);
@@ -150,7 +150,7 @@ namespace eBill.Tests.Jobs
         }
 
         [Fact]
-        public void J14_payment_history_lists_past_payments_and_filters_them()
+        public void Payment_history_lists_past_payments_and_filters_them()
         {
             using var server = new CompanyServer();
             using var phone = TestPhone.SignedIn(server);
@@ -164,7 +164,7 @@ namespace eBill.Tests.Jobs
         }
 
         [Fact]
-        public void J15_deposits_are_listed_and_refreshed()
+        public void Deposits_are_listed_and_refreshed()
         {
             using var server = new CompanyServer();
             using var phone = TestPhone.SignedIn(server);
