@@ -37,12 +37,13 @@ namespace eBill.ViewModels.MyRouter.LANSettings
         public LANSettingsViewModel(IStore<AppState> store) : base(store)
         {
             // The device is looked up again whenever either the device list or the selected id
-            // changes; First throws if no device carries the selected id, so the id must be set
-            // before this screen is shown.
+            // changes; while no device carries the selected id, as after a failed reload, the
+            // last device is kept.
             var device = Observable.CombineLatest(
                     Store.Project(s => s.RouterState.Devices),
                     Store.Project(s => s.RouterState.SelectedDevice),
-                    (devices, id) => devices.First(d => d.DeviceID == id))
+                    (devices, id) => devices.FirstOrDefault(d => d.DeviceID == id))
+                .Where(d => d != null)
                 .ToReadOnlyReactivePropertySlim((Device)null);
 
             // Each visibility flag is projected from the same device, so a reload of the device

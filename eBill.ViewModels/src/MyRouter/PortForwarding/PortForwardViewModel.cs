@@ -35,9 +35,12 @@ namespace eBill.ViewModels.MyRouter.PortForwarding
 
         public PortForwardViewModel(IStore<AppState> store) : base(store)
         {
+            // FirstOrDefault yields null when no device matches, and such emissions are skipped
+            // so the selectors below only see a matched device.
             var deviceObs = Store.Project(i => i.RouterState.SelectedDevice)
                  .CombineLatest(Store.Project(i => i.RouterState.Devices),
-                                (selected, devices) => devices.FirstOrDefault(d => d.DeviceID == selected));
+                                (selected, devices) => devices.FirstOrDefault(d => d.DeviceID == selected))
+                 .Where(d => d != null);
 
             var deviceId = deviceObs.Select(d => d.DeviceID)
                                     .ToReadOnlyReactivePropertySlim();
