@@ -75,25 +75,25 @@ namespace eBill.Forms.Helpers
             private class EmptyListValueProvider : IValueProvider
             {
                 private readonly IValueProvider _InnerProvider;
-                private readonly object _DefaultValue;
+                private readonly Type _ListType;
 
                 public EmptyListValueProvider(IValueProvider innerProvider, Type listType)
                 {
                     this._InnerProvider = innerProvider;
                     // Needs a public parameterless constructor, which List<T> has.
-                    this._DefaultValue = Activator.CreateInstance(listType);
+                    this._ListType = listType;
                 }
 
                 public void SetValue(object target, object value)
                 {
                     // A null read from JSON is stored as a new empty list.
-                    this._InnerProvider.SetValue(target, value ?? Activator.CreateInstance(this._DefaultValue.GetType()));
+                    this._InnerProvider.SetValue(target, value ?? Activator.CreateInstance(this._ListType));
                 }
 
                 public object GetValue(object target)
                 {
                     // A null list is serialised as [] instead of null.
-                    return this._InnerProvider.GetValue(target) ?? Activator.CreateInstance(this._DefaultValue.GetType());
+                    return this._InnerProvider.GetValue(target) ?? Activator.CreateInstance(this._ListType);
                 }
             }
         }
