@@ -147,7 +147,14 @@ namespace eBill.Forms.Initialization
             if (source == null)
                 return;
 
-            subscriptions.Add(source.Subscribe(onChange));
+            // The store's state can change on a worker thread; the visual states change on the UI thread.
+            subscriptions.Add(source.Subscribe(value =>
+            {
+                if (Xamarin.Forms.Device.IsInvokeRequired)
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() => onChange(value));
+                else
+                    onChange(value);
+            }));
         }
 
         private void ObserveCommand(ICommand command, string enabledState, string disabledState)
