@@ -56,8 +56,8 @@ namespace eBill.Forms.BasePages
                 foreach (var item in ToolbarCollection)
                 {
                     // Only items without their own context get the page's, so an explicit item
-                    // context is kept.
-                    item.BindingContext ??= BindingContext;
+                    // context is kept; an inherited one follows the next context change.
+                    SetInheritedBindingContext(item, BindingContext);
                 }
             });
             if (BindingContext is BaseReduxVM vm)
