@@ -691,12 +691,12 @@ namespace IS.Redux.Forms.Navigation
                 case NavigationPage nav:
                 {
                     UnregisterEvents(nav);
-                    if (nav.BindingContext != null)
+                    if (nav.BindingContext != null || nav.RootPage?.BindingContext != null)
                     {
                         // A NavigationPage cached under its own view model is removed and that
                         // view model disposed. One created by GetOrAddNavigationPage is cached
                         // under its root page's view model instead, and is removed by that key.
-                        var res = _ViewModelToNavigationPage.TryRemove(nav.BindingContext.GetType(), out var nav1);
+                        var res = nav.BindingContext != null && _ViewModelToNavigationPage.TryRemove(nav.BindingContext.GetType(), out var nav1);
                         if (res)
                         {
                             (nav.BindingContext as IDisposable)?.Dispose();

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using eBill.Tests.Support;
 using IS.Redux.Forms;
+using IS.Redux.Forms.Navigation;
 using IS.Redux.Navigation;
 using IS.Redux.Navigation.Navigation;
 using IS.Redux.Navigation.Navigation.Msgs;
@@ -93,6 +94,19 @@ namespace eBill.Tests.Forms
             // A view model with no page is registered, but navigating to it fails.
             await Assert.ThrowsAnyAsync<System.Exception>(() => navigator.PushAsync(typeof(NavCustomViewModel), typeof(NavOrphanViewModel)));
             Assert.IsType<NavDetailPage>(Main.CurrentPage);
+        }
+
+        [Fact]
+        public async Task A_disposed_root_navigation_page_is_no_longer_found_by_its_root()
+        {
+            Start(out var navigator);
+            var home = Main;
+
+            FormsPlatform.OnUi(() => ((FormsReduxNavigator)navigator).RecursivelyDisposePage(home));
+            await navigator.PushAsync(typeof(NavHomeViewModel), typeof(NavDetailViewModel));
+            FormsPlatform.WaitIdle();
+
+            Assert.Single(home.Navigation.NavigationStack);
         }
 
         [Fact]
