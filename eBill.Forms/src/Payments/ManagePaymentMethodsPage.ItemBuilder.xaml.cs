@@ -66,10 +66,10 @@ namespace eBill.Forms.Payments
                 Image.SourceProperty,
                 nameof(PaymentWrapper.IconString)))))
             .Add(1.ToRow(), 0.ToColumn(), new Label().Bind(
-                    nameof(PaymentWrapper.Type),
+                    nameof(PaymentWrapper.Name),
                     BindingMode.OneWay,
                 source: obs,
-                convert: (a) => $"{(a.Type == PaymentType.Card ? "Card Nickname: " : "Name on Bank Account:")} {a.Type}")
+                convert: (a) => $"{(a.Type == PaymentType.Card ? "Card Nickname: " : "Name on Bank Account:")} {a.Name}")
             
             )
             .Add(2.ToRow(), 0.ToColumn(),new Label().Bind(
